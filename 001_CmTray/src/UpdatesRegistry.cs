@@ -1,0 +1,107 @@
+using System;
+using Microsoft.Win32;
+
+namespace CmTray
+{
+    public static class UpdatesRegistry 
+    {
+        private static string strRegDownloads = "Downloads";
+        private static string strRegCmap = "Cmap";
+        private static string strRegCmapVerNotRemind = "CmapVer_NotRemind";
+        private static string strRegLatestCheckTime = "LatestCheckTime";
+
+        public static bool GetCmapUpdate(out DevicesRegistry.UpdatingInfo oItem) 
+        {
+            oItem = new DevicesRegistry.UpdatingInfo();
+            string strItem = null;
+
+            RegistryKey hklm = Registry.CurrentUser;
+            RegistryKey connMgr = hklm.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads, true);
+            if (connMgr == null)
+                return false;
+
+            // A missing value and an empty string both return false with oItem left as a default
+            // UpdatingInfo, so callers must check the result before using it.
+            if (connMgr.GetValue(strRegCmap) == null)
+                return false;
+            strItem = connMgr.GetValue(strRegCmap, "").ToString();
+
+            if (strItem == null || strItem == "")
+                return false;
+            // nGroupId is set after parsing, so it always ends up 4 whatever the stored string
+            // holds.
+            oItem = DevicesRegistry.StringToUpdatingInfo(strItem);
+
+            oItem.nGroupId = 4;        // Specify it belong to cmap
+            return true;
+        }
+        public static void ClearCmapUpdatingInfo() 
+        {
+            RegistryKey hklm = Registry.CurrentUser;
+            RegistryKey connMgr = hklm.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads, true);
+            // Does not create the key, so when Downloads is absent there is nothing to clear.
+            if (connMgr == null)
+                return;
+
+            // Writes an empty string rather than deleting the value; GetCmapUpdate treats empty as
+            // no pending update.
+            connMgr.SetValue(strRegCmap, "", RegistryValueKind.String);
+        }
+        public static string GetCmapVerNotRemind() 
+        {
+            // "0" is returned when the key or the value is absent, and SetCmapVerNotRemind also
+            // stores "0" for null or empty input, so "0" means no version is suppressed.
+            string strVersion = "0";
+            RegistryKey hklm = Registry.CurrentUser;
+            RegistryKey connMgr = hklm.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads, true);
+            if (connMgr == null)
+                return strVersion;
+
+            if (connMgr.GetValue(strRegCmapVerNotRemind) == null)
+                return strVersion;
+
+            strVersion = connMgr.GetValue(strRegCmapVerNotRemind, "0").ToString();
+            return strVersion;
+        }
+        public static void SetCmapVerNotRemind(string strVersion)
+        {
+            if (strVersion == null || strVersion == "")
+                strVersion = "0";
+            RegistryKey hklm = Registry.CurrentUser;
+            RegistryKey connMgr = hklm.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads, true);
+            // Creates the Downloads key on first write; the getters only open it and return their
+            // defaults if it is missing.
+            if (connMgr == null)
+                connMgr = hklm.CreateSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads);
+            connMgr.SetValue(strRegCmapVerNotRemind, strVersion, RegistryValueKind.String);
+        }
+        public static string GetLatestCheckTime()
+        {
+            // Returns null when the key or the value is absent, but an empty string when one was
+            // stored, including after SetLatestCheckTime(null).
+            string strTime = null;
+            RegistryKey hklm = Registry.CurrentUser;
+            RegistryKey connMgr = hklm.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads, true);
+            if (connMgr == null)
+                return null;
+
+            if (connMgr.GetValue(strRegLatestCheckTime) == null)
+                return null;
+
+            strTime = connMgr.GetValue(strRegLatestCheckTime, "").ToString();
+            return strTime;
+        }
+        public static void SetLatestCheckTime(string strTime)
+        {
+            if (strTime == null)
+                strTime = "";
+            RegistryKey hklm = Registry.CurrentUser;
+            RegistryKey connMgr = hklm.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads, true);
+            if (connMgr == null)
+                connMgr = hklm.CreateSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads);
+            connMgr.SetValue(strRegLatestCheckTime, strTime, RegistryValueKind.String);
+        }
+
+    }
+
+}// namespace
