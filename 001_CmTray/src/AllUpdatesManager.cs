@@ -9,6 +9,18 @@ namespace CmTray
     /// </summary>
     public static class AllUpdatesManager
     {
+        /// <summary>
+        /// Masks for Reload, over the UpdatesManager.UpdatingGroup bits.
+        /// </summary>
+        [Flags]
+        public enum UpdateMask
+        {
+            ServerUpdatingMask = UpdatesManager.UpdatingGroup.PndFirmware | UpdatesManager.UpdatingGroup.CmApp,
+            DevicesUpdatingMask = UpdatesManager.UpdatingGroup.DisplayableFreeMaps,
+            ServerPurchasableMask = UpdatesManager.UpdatingGroup.PurchasedMaps,
+            ServerPurchasedMask = UpdatesManager.UpdatingGroup.PurchasedMaps
+        }
+
         //
         // updates and installed maps
         //
@@ -137,7 +149,7 @@ namespace CmTray
 
             try
             {
-                // The same placeholder object is passed by ref to every call.
+                // The same placeholder object receives every call's out array.
                 object o = new object();
 
                 //
@@ -148,15 +160,15 @@ namespace CmTray
                     string strSerialNo = i.strSerialNo;
                     if (strSerialNo != null && strSerialNo.Length > 0)
                     {
-                        GlobalManager.cmc.GetUpdatePNDInfo(strSerialNo, ref o);
-                        GlobalManager.cmc.GetUpdateOpenContentInfo(strSerialNo, ref o);
+                        GlobalManager.cmc.GetUpdatePNDInfo(strSerialNo, out o);
+                        GlobalManager.cmc.GetUpdateOpenContentInfo(strSerialNo, out o);
                     }
                 }
 
                 //
                 // get update content group info
                 //
-                GlobalManager.cmc.GetUpdateCGInfo(ref o);
+                GlobalManager.cmc.GetUpdateCGInfo(out o);
             }
             catch(System.Runtime.InteropServices.COMException e)
             {
@@ -184,13 +196,13 @@ namespace CmTray
                 {
                     string strSerialNo = GlobalManager.strDefaultSerialNo;
                     if (strSerialNo != null && strSerialNo.Length > 0)
-                        GlobalManager.cmc.GetUpdatePNDInfo(strSerialNo, ref o);
+                        GlobalManager.cmc.GetUpdatePNDInfo(strSerialNo, out o);
                 }
 
                 //
                 // get update content group info
                 //
-                GlobalManager.cmc.GetUpdateContentInfo(ref o);
+                GlobalManager.cmc.GetUpdateContentInfo(out o);
             }
             catch (System.Runtime.InteropServices.COMException e)
             {

@@ -26,6 +26,27 @@ namespace CmTray
 		public const int GROUP_CHECK			= (GROUP_FREE_MAP | GROUP_CM_AP | GROUP_PURCHASED_MAP);
 		public const int GROUP_ALL				= (GROUP_CHECK | GROUP_PND_SOFTWARE);
 
+		// What ClearAllUpdatingInfo clears, on the GROUP_ bits.
+		[Flags]
+		public enum OperationType
+		{
+			Update				= GROUP_PND_SOFTWARE,
+			NewContent			= GROUP_FREE_MAP,
+			NewUpdate			= GROUP_CM_AP,
+			PurchasedContent	= GROUP_PURCHASED_MAP
+		}
+
+		// Private window message after GlobalConstants' own, and the answer MainForm gives it
+		// while updating.
+		public enum MessageValue
+		{
+			WM_DEVICEFORMCLOSED = GlobalConstants.WM_USER + 259
+		}
+		public enum MessageExit
+		{
+			WM_DEVICEFORMCLOSED_UPDATING = 1
+		}
+
 		// Profiles
 		public static List<DeviceProfileInfo> DeviceProfiles = new List<DeviceProfileInfo>();
 

@@ -84,6 +84,9 @@ namespace CmTray
         public const Int32 DLLM_UPDATE_ID_ERROR = 1249;
         public const Int32 DLLM_UPDATE_SOFTWARE_ERROR = 1250;
         public const Int32 DLLM_UPDATE_POWER_ERROR = 1251;
+        public const Int32 DLLM_REMOVE_DATA_PARTITION_ERROR = 1252;
+        public const Int32 DLLM_CONVERT_PND_ERROR = 1253;
+        public const Int32 DLLM_UPDATE_PARTITION_ERROR = 1254;
 
         public const Int32 DLLM_SCRIPT_COMPLETE = 767;
 

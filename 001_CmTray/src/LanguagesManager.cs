@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
+using System.Windows.Forms;
 
 namespace CmTray
 {
@@ -54,6 +55,21 @@ namespace CmTray
             // the requested language. An invalid id throws CultureNotFoundException here, outside
             // the try.
             Thread.CurrentThread.CurrentUICulture = new CultureInfo(strLanguage);
+        }
+
+        /// <summary>
+        /// Re-applies a window's .resx in the current UI culture: each control by its name, then the
+        /// window itself, which is not in its own Controls.
+        /// </summary>
+        public static void ApplyFormResources(Form oForm)
+        {
+            System.ComponentModel.ComponentResourceManager resources =
+                new System.ComponentModel.ComponentResourceManager(oForm.GetType());
+            foreach (Control control in oForm.Controls)
+            {
+                resources.ApplyResources(control, control.Name);
+            }
+            resources.ApplyResources(oForm, "$this");
         }
     }
 

@@ -107,111 +107,111 @@ namespace CmTray
             int nDllMessage;
             switch (m.Msg)
             {
-                case (int)CMMessage.WM_CMMESSAGE:
+                case (int)GlobalConstants.WM_CMCONTENTUPDATE:
                     nDllMessage = (int)m.WParam;
                     lParam = (int)m.LParam;
                     switch (nDllMessage)
                     {
-                        case CMMessageType.DLLM_INITDLL_PASS:
+                        case GlobalConstants.DLLM_INITDLL_PASS:
                             {
                                 MxLog.Info("WndProc - DLLM_INITDLL_PASS");
                                 break;
                             }
-                        case CMMessageType.DLLM_INITDLL_FAIL:
+                        case GlobalConstants.DLLM_INITDLL_FAIL:
                             {
                                 MxLog.Warning("WndProc - DLLM_INITDLL_FAIL");
                                 break;
                             }
-                        case CMMessageType.DLLM_DISPOSE_FAIL:
+                        case GlobalConstants.DLLM_DISPOSE_FAIL:
                             {
                                 MxLog.Warning("WndProc - DLLM_DISPOSE_FAIL");
                                 break;
                             }
-                        case CMMessageType.DLLM_CONNECT_PASS:
+                        case GlobalConstants.DLLM_CONNECT_PASS:
                             {
                                 MxLog.Info("WndProc - DLLM_CONNECT_PASS");
                                 break;
                             }
-                        case CMMessageType.DLLM_CONNECT_FAIL:
+                        case GlobalConstants.DLLM_CONNECT_FAIL:
                             {
                                 MxLog.Warning("WndProc - DLLM_CONNECT_FAIL");
                                 break;
                             }
-                        case CMMessageType.DLLM_DISCONNECT_PASS:
+                        case GlobalConstants.DLLM_DISCONNECT_PASS:
                             {
                                 MxLog.Info("WndProc - DLLM_DISCONNECT_PASS");
                                 break;
                             }
-                        case CMMessageType.DLLM_DISCONNECT_FAIL:
+                        case GlobalConstants.DLLM_DISCONNECT_FAIL:
                             {
                                 MxLog.Warning("WndProc - DLLM_DISCONNECT_FAIL");
                                 break;
                             }
-                        case CMMessageType.DLLM_GET_SERIAL_NUMBER_FAIL:
+                        case GlobalConstants.DLLM_GET_SERIAL_NUMBER_FAIL:
                             {
                                 MxLog.Warning("WndProc - DLLM_GET_SERIAL_NUMBER_FAIL");
                                 break;
                             }
-                        case CMMessageType.DLLM_AUTHORIZE_MAP_FAILURE:
+                        case GlobalConstants.DLLM_AUTHORIZE_MAP_FAILURE:
                             {
                                 MxLog.Warning("WndProc - DLLM_AUTHORIZE_MAP_FAILURE");
                                 ShowTrayTip(2000, Properties.Resources.Valnotix_Content_Manager, Properties.Resources.Authorize_map_failure, ToolTipIcon.Info);
                                 break;
                             }
-                        case CMMessageType.DLLM_PND_NEEDS_TO_BE_UPDATED:
+                        case GlobalConstants.DLLM_PND_NEEDS_TO_BE_UPDATED:
                             {
                                 MxLog.Warning("WndProc - DLLM_PND_NEEDS_TO_BE_UPDATED");
                                 UpdatesManager.bPndNeedsToBeUpdated = true;
                                 break;
                             }
-                        case CMMessageType.DLLM_SD_CARD_NEEDS_TO_BE_INSERTED:
+                        case GlobalConstants.DLLM_SD_CARD_NEEDS_TO_BE_INSERTED:
                             {
                                 MxLog.Warning("WndProc - DLLM_SD_CARD_NEEDS_TO_BE_INSERTED");
                                 ShowTrayTip(2000, Properties.Resources.Valnotix_Content_Manager, Properties.Resources.SD_card_needs_to_be_inserted, ToolTipIcon.Info);
                                 break;
                             }
-                        case CMMessageType.DLLM_GET_POWER_STATUS_FAIL:
+                        case GlobalConstants.DLLM_GET_POWER_STATUS_FAIL:
                             {
                                 MxLog.Warning("WndProc - DLLM_GET_POWER_STATUS_FAIL");
                                 break;
                             }
-                        case CMMessageType.DLLM_GET_FIRMWARE_VERSION_FAIL:
+                        case GlobalConstants.DLLM_GET_FIRMWARE_VERSION_FAIL:
                             {
                                 MxLog.Warning("WndProc - DLLM_GET_FIRMWARE_VERSION_FAIL");
                                 break;
                             }
-                        case CMMessageType.DLLM_RESET_TFF_FAIL:
+                        case GlobalConstants.DLLM_RESET_TFF_FAIL:
                             {
                                 MxLog.Warning("WndProc - DLLM_RESET_TFF_FAIL");
                                 break;
                             }
-                        case CMMessageType.DLLM_GET_ALL_CONTENT_INFO_FAIL:
+                        case GlobalConstants.DLLM_GET_ALL_CONTENT_INFO_FAIL:
                             {
                                 MxLog.Warning("WndProc - DLLM_GET_ALL_CONTENT_INFO_FAIL");
                                 break;
                             }
-                        case CMMessageType.DLLM_GET_MAP_PATH_FAIL:
+                        case GlobalConstants.DLLM_GET_MAP_PATH_FAIL:
                             {
                                 MxLog.Warning("WndProc - DLLM_GET_MAP_PATH_FAIL");
                                 break;
                             }
-                        case CMMessageType.DLLM_SAVE_BACKUP_FAIL:
+                        case GlobalConstants.DLLM_SAVE_BACKUP_FAIL:
                             {
                                 MxLog.Warning("WndProc - DLLM_SAVE_BACKUP_FAIL");
                                 break;
                             }
-                        case CMMessageType.DLLM_RESTORE_BACKUP_FAIL:
+                        case GlobalConstants.DLLM_RESTORE_BACKUP_FAIL:
                             {
                                 MxLog.Warning("WndProc - DLLM_RESTORE_BACKUP_FAIL");
                                 break;
                             }
-                        case CMMessageType.DLLM_DOWNLOAD_START:
+                        case GlobalConstants.DLLM_DOWNLOAD_START:
                             {
                                 MxLog.Info("WndProc - DLLM_DOWNLOAD_START");
                                 OnDownloadStart();
                                 break;
                             }
-                        case CMMessageType.DLLM_DOWNLOAD_PROGRESS:
+                        case GlobalConstants.DLLM_DOWNLOAD_STATUS:
                             {
                                 if (lParam > 99) lParam = 99;
                                 UpdatesManager.nUpdatePercent = lParam;
@@ -224,12 +224,12 @@ namespace CmTray
                                 }
                                 break;
                             }
-                        case CMMessageType.DLLM_DOWNLOAD_TIMESLEFT:
+                        case GlobalConstants.DLLM_DOWNLOAD_STATUS_SECONDS_LEFT:
                             {
                                 UpdatesManager.nUpdateSecondsLeft = lParam;
                                 break;
                             }
-                        case CMMessageType.DLLM_DOWNLOAD_COMPLETE:
+                        case GlobalConstants.DLLM_DOWNLOAD_COMPLETE:
                             {
                                 MxLog.Info("WndProc - DLLM_DOWNLOAD_COMPLETE");
                                 CurrentUpdatesManager.UpdateStatus(UpdatesManager.strCurrentDownloadKey, UpdatesManager.UpdatingStatus.Downloaded);
@@ -237,105 +237,105 @@ namespace CmTray
                                 OnDownloadCompleted();
                                 break;
                             }
-                        case CMMessageType.DLLM_UNZIP_START:
+                        case GlobalConstants.DLLM_UNZIP_START:
                             {
                                 MxLog.Info("WndProc - DLLM_UNZIP_START");
                                 UpdatesManager.nUpdatePercent = -1;
                                 OnUnzipStart();
                                 break;
                             }
-                        case CMMessageType.DLLM_UNZIP_PROGRESS:
+                        case GlobalConstants.DLLM_UNZIP_STATUS:
                             {
                                 if (lParam > 99) lParam = 99;
                                 UpdatesManager.nUpdatePercent = lParam;
                                 break;
                             }
-                        case CMMessageType.DLLM_UNZIP_TIMESLEFT:
+                        case GlobalConstants.DLLM_UNZIP_STATUS_SECONDS_LEFT:
                             {
                                 UpdatesManager.nUpdateSecondsLeft = lParam;
                                 break;
                             }
-                        case CMMessageType.DLLM_UNZIP_COMPLETE:
+                        case GlobalConstants.DLLM_UNZIP_COMPLETE:
                             {
                                 MxLog.Info("WndProc - DLLM_UNZIP_COMPLETE");
                                 UpdatesManager.nUpdatePercent = 100;
                                 OnUnzipCompleted();
                                 break;
                             }
-                        case CMMessageType.DLLM_UPDATE_START:
+                        case GlobalConstants.DLLM_UPDATE_START:
                             {
                                 MxLog.Info("WndProc - DLLM_UPDATE_START");
                                 UpdatesManager.nUpdatePercent = -1;
                                 OnUpdateStart();
                                 break;
                             }
-                        case CMMessageType.DLLM_UPDATE_PROGRESS:
+                        case GlobalConstants.DLLM_UPDATE_STATUS:
                             {
                                 if (lParam > 99) lParam = 99;
                                 UpdatesManager.nUpdatePercent = lParam;
                                 break;
                             }
-                        case CMMessageType.DLLM_UPDATE_TIMESLEFT:
+                        case GlobalConstants.DLLM_UPDATE_STATUS_SECONDS_LEFT:
                             {
                                 UpdatesManager.nUpdateSecondsLeft = lParam;
                                 break;
                             }
-                        case CMMessageType.DLLM_UPDATE_COMPLETE:
+                        case GlobalConstants.DLLM_UPDATE_COMPLETE:
                             {
                                 MxLog.Info("WndProc - DLLM_UPDATE_COMPLETE (0x02E2)");
                                 OnUpdateCompleted();
                                 break;
                             }
-                        case CMMessageType.DLLM_MAP_UPDATE_COMPLETE:
+                        case GlobalConstants.DLLM_MAP_UPDATE_COMPLETE:
                             {
                                 MxLog.Info("WndProc - DLLM_MAP_UPDATE_COMPLETE (0x02E4)");
                                 OnMapUpdateCompleted();
                                 break;
                             }
-                        case CMMessageType.DLLM_NEW_CM_DOWNLOAD_COMPLETED:
+                        case GlobalConstants.DLLM_NEW_CM_DOWNLOAD_COMPLETED:
                             {
                                 MxLog.Info("WndProc - DLLM_NEW_CM_DOWNLOAD_COMPLETED");
                                 break;
                             }
-                        case CMMessageType.DLLM_SCRIPT_COMPLETE:
+                        case GlobalConstants.DLLM_SCRIPT_COMPLETE:
                             {
                                 MxLog.Info("WndProc - DLLM_SCRIPT_COMPLETE (0x02FF)");
                                 UpdatesManager.nUpdatePercent = 100;
                                 OnScriptCompleted();
                                 break;
                             }
-                        case CMMessageType.DLLM_UPDATE_FORMATING_PND:
+                        case GlobalConstants.DLLM_UPDATE_FORMATING_PND:
                             {
                                 MxLog.Info("WndProc - DLLM_UPDATE_FORMATING_PND");
                                 break;
                             }
-                        case CMMessageType.DLLM_UPDATE_VALIDATING_DOWNLOADED_FILE:
+                        case GlobalConstants.DLLM_UPDATE_VALIDATING_DOWNLOADED_FILE:
                             {
                                 MxLog.Info("WndProc - DLLM_UPDATE_VALIDATING_DOWNLOADED_FILE");
                                 break;
                             }
-                        case CMMessageType.DLLM_DOWNLOAD_ERROR:
+                        case GlobalConstants.DLLM_DOWNLOAD_ERROR:
                             {
                                 MxLog.Error("WndProc - DLLM_DOWNLOAD_ERROR");
                                 OnDownloadError();
                                 break;
                             }
-                        case CMMessageType.DLLM_LOW_DISK_ERROR:
+                        case GlobalConstants.DLLM_LOW_DISK_ERROR:
                             {
                                 MxLog.Error("WndProc - DLLM_LOW_DISK_ERROR");
                                 OnLowDiskError();
                                 break;
                             }
-                        case CMMessageType.DLLM_UNZIP_ERROR:
+                        case GlobalConstants.DLLM_UNZIP_ERROR:
                             {
                                 MxLog.Error("WndProc - DLLM_UNZIP_ERROR");
                                 OnUnzipError();
                                 break;
                             }
-                        case CMMessageType.DLLM_UPDATE_ERROR:
-                        case CMMessageType.DLLM_REMOVE_DATA_PARTITION_ERROR:
-                        case CMMessageType.DLLM_CONVERT_PND_ERROR:
-                        case CMMessageType.DLLM_UPDATE_PARTITION_ERROR:
+                        case GlobalConstants.DLLM_UPDATE_ERROR:
+                        case GlobalConstants.DLLM_REMOVE_DATA_PARTITION_ERROR:
+                        case GlobalConstants.DLLM_CONVERT_PND_ERROR:
+                        case GlobalConstants.DLLM_UPDATE_PARTITION_ERROR:
                             {
                                 MxLog.Error(String.Format("WndProc - DLLM_UPDATE_[xxx]_ERROR ({0})", nDllMessage));
                                 OnUpdateError();
@@ -352,12 +352,12 @@ namespace CmTray
                         return;
                     }
                     break;
-                case (int)CMMessage.WM_CMNOTIFY:
+                case (int)GlobalConstants.WM_CMNOTIFY:
                     wParam = (int)m.WParam;
                     lParam = (int)m.LParam;
                     switch (wParam)
                     {
-                        case CMNotifyEvent.CM_DEVCHANGE:
+                        case GlobalConstants.CM_DEVCHANGE:
                             bConnecting = (lParam > 0) ? true : false;
 
                             MxLog.Info("WndProc - WM_CMNOTIFY(WParam:CM_DEVCHANE) " + 
@@ -371,14 +371,14 @@ namespace CmTray
                             CheckDeviceConnection(false, bConnecting);
 
                             break;
-                        case CMNotifyEvent.CM_ERRORMSG:
+                        case GlobalConstants.CM_ERRORMSG:
                             MxLog.Info("WndProc - WM_CMNOTIFY(WParam:CM_ERRORMSG)");
                             ShowErrorMessage(lParam);
                             break;
-                        case CMNotifyEvent.CM_USERLOGIN:
+                        case GlobalConstants.CM_LOGINMSG:
                             showLoginMessage(lParam);
                             break;
-                        case CMNotifyEvent.CM_USERREG:
+                        case GlobalConstants.CM_REGISTERMSG:
                             showRegMessage(lParam);
                             break;
                     }
@@ -504,11 +504,11 @@ namespace CmTray
             bExist = CurrentUpdatesManager.IsExist(strUpdatingKey);
             nGroupId = CurrentUpdatesManager.GetGroupId(strUpdatingKey);
             MxLog.Info("Prepare - close xUpdatingForm");
-            if ((nGroupId == (int)CurrentUpdatesManager.UpdateGroupId.CMAP) || bExist)
+            if ((nGroupId == (int)UpdatesManager.UpdatingGroup.CmApp) || bExist)
             {
                 MxLog.Info("CMAP or Current connected device software");
                 CurrentUpdatesManager.UpdateStatus(strUpdatingKey, UpdatesManager.UpdatingStatus.Downloaded);
-                if ((UpdatesManager.bGetNow) && (nGroupId == (int)CurrentUpdatesManager.UpdateGroupId.CMAP))
+                if ((UpdatesManager.bGetNow) && (nGroupId == (int)UpdatesManager.UpdatingGroup.CmApp))
                 {
                     if (UpdatesManager.bCmapInstallConfirmed == false)
                     {
@@ -550,7 +550,7 @@ namespace CmTray
             bConnected = GlobalManager.IsDeviceConnected();
             bExist = CurrentUpdatesManager.IsExist(strUpdatingKey);
             int nGroupId = CurrentUpdatesManager.GetGroupId(strUpdatingKey);
-            if (nGroupId != (int)CurrentUpdatesManager.UpdateGroupId.CMAP)
+            if (nGroupId != (int)UpdatesManager.UpdatingGroup.CmApp)
             {
                 RefreshTrayMenuEnableState();
                 if (bConnected)
@@ -570,7 +570,7 @@ namespace CmTray
             CurrentUpdatesManager.UpdateStatus(strUpdatingKey, UpdatesManager.UpdatingStatus.Unzipped);
             int nGroupId;
             nGroupId = CurrentUpdatesManager.GetGroupId(strUpdatingKey);
-            if (nGroupId == (int)CurrentUpdatesManager.UpdateGroupId.CMAP)
+            if (nGroupId == (int)UpdatesManager.UpdatingGroup.CmApp)
             {
                 MxLog.Info("Prepare - close xUpdatingForm");
                 if (xUpdatingForm != null)
@@ -697,8 +697,8 @@ namespace CmTray
                 bool bDelayShowRestartTipFlg = false;
                 strUpdatingKey = UpdatesManager.strCurrentDownloadKey;
                 nGroupId = CurrentUpdatesManager.GetGroupId(strUpdatingKey);
-                if ((nGroupId == (int)CurrentUpdatesManager.UpdateGroupId.MAP_FEATURE)
-                    || (nGroupId == (int)CurrentUpdatesManager.UpdateGroupId.PURCHASED_MAPS))
+                if ((nGroupId == (int)UpdatesManager.UpdatingGroup.DisplayableFreeMaps)
+                    || (nGroupId == (int)UpdatesManager.UpdatingGroup.PurchasedMaps))
                 {
                     if (!UpdatesManager.bMapUpdateCompleted)
                     {
@@ -719,7 +719,7 @@ namespace CmTray
 
                 UpdatesManager.bMapUpdateCompleted = false;
                 UpdatesManager.bUpdateCompleted = false;
-                if ((nGroupId > 0) && (nGroupId != (int)CurrentUpdatesManager.UpdateGroupId.CMAP))
+                if ((nGroupId > 0) && (nGroupId != (int)UpdatesManager.UpdatingGroup.CmApp))
                 {
                     ShowUpdatingTip(1000, UpdatesManager.UpdatingStatus.Installed);
                 }
@@ -743,7 +743,7 @@ namespace CmTray
                     UpdatesManager.bGetNow = false;
                 }
                 RefreshTrayMenuEnableState();     
-                if ((nGroupId > 0) && (nGroupId != (int)CurrentUpdatesManager.UpdateGroupId.CMAP)
+                if ((nGroupId > 0) && (nGroupId != (int)UpdatesManager.UpdatingGroup.CmApp)
                         && (!bDelayShowRestartTipFlg))
                 {
                     UpdatesManager.bPndNeedsToRestart = true;
@@ -759,7 +759,7 @@ namespace CmTray
                 MxLog.Info("Prepare - next update");
                 DevicesRegistry.UpdatingInfo oInfo;
                 bool bExist = CurrentUpdatesManager.GetFirstNotInstalled(out oInfo);
-                if (bExist && (oInfo.nGroupId != (int)CurrentUpdatesManager.UpdateGroupId.CMAP))
+                if (bExist && (oInfo.nGroupId != (int)UpdatesManager.UpdatingGroup.CmApp))
                 {
                     string strSelSerialNo = CurrentUpdatesManager.strSelSerialNo;
                     while (!(GlobalManager.IsDeviceConnected() && (strSelSerialNo == GlobalManager.strDefaultSerialNo)))
@@ -1091,42 +1091,42 @@ namespace CmTray
             string strTipText = null;
             switch (nCode)
             {
-                case CMMessageType.DLLM_INITDLL_FAIL:
+                case GlobalConstants.DLLM_INITDLL_FAIL:
                     strTipText = Properties.Resources.BelnotiaPND_dll_failed_to_init;
                     break;
-                case CMMessageType.DLLM_CONNECT_FAIL:
+                case GlobalConstants.DLLM_CONNECT_FAIL:
                     strTipText = Properties.Resources.BelnotiaPND_Receiver_not_detected;
                     break;
-                case CMMessageType.DLLM_DISCONNECT_FAIL:
+                case GlobalConstants.DLLM_DISCONNECT_FAIL:
                     strTipText = Properties.Resources.BelnotiaPND_Error_removing_receiver;
                     break;
-                case CMMessageType.DLLM_GET_SERIAL_NUMBER_FAIL:
-                case CMMessageType.DLLM_GET_POWER_STATUS_FAIL:
-                case CMMessageType.DLLM_GET_FIRMWARE_VERSION_FAIL:
-                case CMMessageType.DLLM_RESET_TFF_FAIL:
-                case CMMessageType.DLLM_GET_ALL_CONTENT_INFO_FAIL:
-                case CMMessageType.DLLM_GET_MAP_PATH_FAIL:
-                case CMMessageType.DLLM_SAVE_BACKUP_FAIL:
-                case CMMessageType.DLLM_RESTORE_BACKUP_FAIL:
+                case GlobalConstants.DLLM_GET_SERIAL_NUMBER_FAIL:
+                case GlobalConstants.DLLM_GET_POWER_STATUS_FAIL:
+                case GlobalConstants.DLLM_GET_FIRMWARE_VERSION_FAIL:
+                case GlobalConstants.DLLM_RESET_TFF_FAIL:
+                case GlobalConstants.DLLM_GET_ALL_CONTENT_INFO_FAIL:
+                case GlobalConstants.DLLM_GET_MAP_PATH_FAIL:
+                case GlobalConstants.DLLM_SAVE_BACKUP_FAIL:
+                case GlobalConstants.DLLM_RESTORE_BACKUP_FAIL:
                     strTipText = Properties.Resources.BelnotiaPND_Error_communicating_with_receiver;
                     break;
-                case CMMessageType.DLLM_DOWNLOAD_ERROR:
-                case CMMessageType.DLLM_CONNECTION_FAIL:
+                case GlobalConstants.DLLM_DOWNLOAD_ERROR:
+                case GlobalConstants.DLLM_URL_CONNECTION:
                     strTipText = Properties.Resources.BelnotiaPND_Not_connected_to_internet;
                     break;
-                case CMMessageType.DLLM_LOW_DISK_ERROR:
+                case GlobalConstants.DLLM_LOW_DISK_ERROR:
                     strTipText = Properties.Resources.BelnotiaPND_Insufficient_hard_drive_space;
                     break;
-                case CMMessageType.DLLM_UNZIP_ERROR:
+                case GlobalConstants.DLLM_UNZIP_ERROR:
                     strTipText = Properties.Resources.BelnotiaPND_Error_unzipping_files;
                     break;
-                case CMMessageType.DLLM_INVALID_PND_SN:
+                case GlobalConstants.DLLM_UPDATE_ID_ERROR:
                     strTipText = Properties.Resources.BelnotiaPND_Incorrect_receiver;
                     break;
-                case CMMessageType.DLLM_UPDATE_ERROR:
+                case GlobalConstants.DLLM_UPDATE_ERROR:
                     strTipText = Properties.Resources.BelnotiaPND_Update_fail;
                     break;
-                case CMMessageType.DLLM_LOW_POWER_ERROR:
+                case GlobalConstants.DLLM_UPDATE_POWER_ERROR:
                     strTipText = Properties.Resources.BelnotiaPND_Low_power;
                     break;
                 default: return;
@@ -1402,7 +1402,7 @@ namespace CmTray
             }
             Object result = new object();
             int status = 0;
-            status = GlobalManager.cmc.GetUnlocksInfo(ref result);
+            status = GlobalManager.cmc.GetUnlocksInfo(out result);
             if (status != CMErrorCode.ERR_NOERROR)
             {
                 return;

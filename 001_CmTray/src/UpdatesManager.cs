@@ -33,6 +33,18 @@ namespace CmTray
 
         public static bool bPndNeedsToRestart = false;
 
+        /// <summary>
+        /// Group ids of the updates, on DevicesRegistry's GROUP_ bits.
+        /// </summary>
+        public enum UpdatingGroup
+        {
+            PndFirmware = DevicesRegistry.GROUP_PND_SOFTWARE,
+            DisplayableFreeMaps = DevicesRegistry.GROUP_FREE_MAP,
+            CmApp = DevicesRegistry.GROUP_CM_AP,
+            PurchasedMaps = DevicesRegistry.GROUP_PURCHASED_MAP,
+            GooglePoi = 0x10
+        }
+
         public enum UpdatingStatus
         {
             Unknown,
