@@ -17,9 +17,12 @@ namespace CmTray
         }
         /// <summary>
         /// Created when the class is first touched, so the COM object must be registered before any
-        /// member of this class is used.
+        /// member of this class is used. Where there is no COM (off Windows) it is the control's
+        /// stand-in, found by name next to the program.
         /// </summary>
-        public static ContentMgrLib.ContentMgrCtrl cmc = new ContentMgrLib.ContentMgrCtrlClass();
+        public static ContentMgrLib.ContentMgrCtrl cmc = (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            ? new ContentMgrLib.ContentMgrCtrlClass()
+            : (ContentMgrLib.ContentMgrCtrl)Activator.CreateInstance(Type.GetType("ContentMgrStub.ContentMgrCtrlStub, ContentMgrStub", true));
 
         public static string strDefaultSerialNo = null;
         public static bool  bCheckNewData       = false;

@@ -170,5 +170,25 @@ namespace CmTray.Tests
             BackupsRegistry.Load();
             Assert.Empty(BackupsRegistry.Backups);
         }
+    
+        [Fact]
+        public void CmTrayIniRedirectsTheLinksAndTheCheckInterval()
+        {
+            string strDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ini");
+            System.IO.Directory.CreateDirectory(strDir);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(strDir, "CmTray.ini"), "[URL]\nHome = http://localhost:8080/\n[Updates]\nCheckInterval=5\n");
+
+            RedirectConfig.Init(strDir + "\\CmTray.ini");
+            Assert.Equal("http://localhost:8080/", RedirectConfig.strHomeWeb);
+            Assert.Equal("5", RedirectConfig.strCheckInterval);
+            Assert.Equal("https://www.navdevice.example/users/autoauthen.asp", RedirectConfig.strAutoAuthWeb);
+
+            RedirectConfig.strCheckInterval = "60";
+            RedirectConfig.Save();
+            RedirectConfig.strCheckInterval = "1440";
+            RedirectConfig.Load();
+            Assert.Equal("60", RedirectConfig.strCheckInterval);
+            Assert.Equal("http://localhost:8080/", new IniFile(strDir + "/CmTray.ini").ReadValue("url", "HOME"));
+        }
     }
 }

@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Forms;
 using Microsoft.Win32;
 using CmTray;
 using Xunit;
@@ -12,6 +16,32 @@ namespace CmTray.Tests
     /// </summary>
     static class TestRegistry
     {
+        // The stand-in of the control reads its folders once, when GlobalManager creates it: tests/run
+        // names them.
+        public static readonly string strDevice = Environment.GetEnvironmentVariable("CMSTUB_DEVICE");
+        public static readonly string strServer = Environment.GetEnvironmentVariable("CMSTUB_SERVER");
+        public static readonly string strSample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample");
+
+        static void Copy(string strFrom, string strTo)
+        {
+            Directory.CreateDirectory(strTo);
+            foreach (string f in Directory.GetFiles(strFrom)) File.Copy(f, Path.Combine(strTo, Path.GetFileName(f)), true);
+            foreach (string d in Directory.GetDirectories(strFrom)) Copy(d, Path.Combine(strTo, Path.GetFileName(d)));
+        }
+
+        // Unplugs the device and lays the sample server anew.
+        public static void ResetFolders()
+        {
+            if (Directory.Exists(strDevice)) Directory.Delete(strDevice, true);
+            if (Directory.Exists(strServer)) Directory.Delete(strServer, true);
+            Copy(Path.Combine(strSample, "server"), strServer);
+        }
+
+        public static void PlugDevice()
+        {
+            Copy(Path.Combine(strSample, "device"), strDevice);
+        }
+
         public static void Reset()
         {
             Registry.CurrentUser.DeleteSubKeyTree(GlobalRegistry.strRegValnotixCm, false);
@@ -41,6 +71,40 @@ namespace CmTray.Tests
         {
             using (RegistryKey rk = Registry.CurrentUser.CreateSubKey(GlobalRegistry.strRegValnotixCm + "\\Downloads"))
                 rk.SetValue("Cmap", strUpdate);
+        }
+    
+    }
+
+    /// <summary>
+    /// A window for the control's messages, as MainForm is for the program.
+    /// </summary>
+    class MessageWindow : Form
+    {
+        public readonly List<Message> aMessages = new List<Message>();
+
+        protected override void WndProc(ref Message m)
+        {
+            if (m.Msg == GlobalConstants.WM_CMNOTIFY || m.Msg == GlobalConstants.WM_CMCONTENTUPDATE) aMessages.Add(m);
+            base.WndProc(ref m);
+        }
+
+        // Pumps the window's messages until (nMsg, nWParam) arrives, and returns its lParam.
+        public int WaitFor(int nMsg, int nWParam, int nSeconds = 10)
+        {
+            DateTime tEnd = DateTime.Now.AddSeconds(nSeconds);
+            while (DateTime.Now < tEnd)
+            {
+                Application.DoEvents();
+                int i = aMessages.FindIndex(m => m.Msg == nMsg && (int)m.WParam == nWParam);
+                if (i >= 0)
+                {
+                    int nLParam = (int)aMessages[i].LParam;
+                    aMessages.RemoveRange(0, i + 1);
+                    return nLParam;
+                }
+                System.Threading.Thread.Sleep(20);
+            }
+            throw new TimeoutException("no message " + nMsg + "/" + nWParam);
         }
     }
 }

@@ -95,5 +95,29 @@ namespace CmTray.Tests
             Assert.Equal(UpdatesManager.UpdatingStatus.Downloading, CurrentUpdatesManager.GetStatus("eu"));
             Assert.Equal(0, CurrentUpdatesManager.GetNotInstalledTaskCount());
         }
+    
+        [Fact]
+        public void AnInstalledEntryClearsTheStoredUpdateOfItsGroup()
+        {
+            TestRegistry.AddDevice("a", "SN1", "R500", 1, "Firmware|1|1.0|2.0|100|fw", new[] { "Europe|1|1.0|2.0|50|eu" });
+            TestRegistry.SetCmap("CM|1|1.0|1.1|10|cm");
+            GlobalManager.strDefaultSerialNo = "SN1";
+            CurrentUpdatesManager.Add("SN1", Item("fw", UpdatesManager.UpdatingGroup.PndFirmware));
+            CurrentUpdatesManager.Add("SN1", Item("eu", UpdatesManager.UpdatingGroup.DisplayableFreeMaps));
+            CurrentUpdatesManager.Add("", Item("cm", UpdatesManager.UpdatingGroup.CmApp));
+
+            Assert.True(CurrentUpdatesManager.UpdateInstalled("eu", false));
+            DevicesRegistry.Reload();
+            Assert.Empty(DevicesRegistry.DeviceProfiles[0].aFreeMaps);
+            Assert.Equal("fw", DevicesRegistry.DeviceProfiles[0].oUiFirmware.strDownloadKey);
+
+            CurrentUpdatesManager.PesoInstalledTaskDeviceRelated();
+            CurrentUpdatesManager.UpdateStatus("cm", UpdatesManager.UpdatingStatus.Installed);
+            DevicesRegistry.Reload();
+            Assert.Null(DevicesRegistry.DeviceProfiles[0].oUiFirmware.strDownloadKey);
+            DevicesRegistry.UpdatingInfo ui;
+            Assert.False(UpdatesRegistry.GetCmapUpdate(out ui));
+            Assert.True(CurrentUpdatesManager.IsAllInstalled());
+        }
     }
 }
