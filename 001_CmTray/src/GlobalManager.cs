@@ -12,7 +12,11 @@ namespace CmTray
             if(strUrl != null && strUrl.Length > 0)
             {
                 MxLog.Info(String.Format("Prepare start URL: {0}", strUrl));
-                Process.Start(strUrl);
+                // Off Windows (Mono) a URL is not opened through the shell: xdg-open opens it.
+                if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                    Process.Start(strUrl);
+                else
+                    Process.Start("xdg-open", "\"" + strUrl + "\"");
             }
         }
         /// <summary>
