@@ -279,7 +279,7 @@ namespace ContentMgrStub
         public int GetUpdateCGInfo(out object vArray)
         {
             CatalogItem oApp = m_oServer.Catalog().FirstOrDefault(c => c.strKind == "cmapp");
-            Version vProgram = Assembly.Load("CmTray").GetName().Version;
+            Version vProgram = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "CmTray").GetName().Version;
             string strUpdate = oApp == null ? "" : UpdateString(oApp.strName, vProgram.Major + "." + vProgram.Minor, oApp);
             using (RegistryKey rk = Key("Downloads")) rk.SetValue("Cmap", strUpdate);
             vArray = new[] { strUpdate };

@@ -76,5 +76,49 @@ namespace CmTray.Tests
             UpdatesRegistry.SetCmapVerNotRemind("1.1");
             Assert.False(AllUpdatesManager.IsRemindMe());
         }
+    
+        [Fact]
+        public void ABackupIsMadeAndRestoredOnlyWhileTheDeviceIsPlugged()
+        {
+            TestRegistry.PlugDevice();
+            Start();
+            GlobalManager.CheckChoiceDevice(null, out GlobalManager.strDefaultSerialNo);
+            string strInfo = System.IO.Path.Combine(TestRegistry.strDevice, "device.txt");
+            string strBefore = System.IO.File.ReadAllText(strInfo);
+
+            BackupsRegistry.BackupInfo bi = BackupsRegistry.Save();
+            Assert.True(System.IO.File.Exists(bi.strFolder));
+            Assert.Equal("SN-0001", bi.strSerialNo);
+            Assert.Equal("road 500", bi.strProfileName);
+
+            System.IO.File.AppendAllText(strInfo, "map.Asia=1.0\n");
+            Assert.Equal(0, BackupsRegistry.Restore(bi.strFolder));
+            Assert.Equal(strBefore, System.IO.File.ReadAllText(strInfo));
+
+            System.IO.Directory.Delete(TestRegistry.strDevice, true);
+            Assert.Equal(0, m_oWindow.WaitFor(GlobalConstants.WM_CMNOTIFY, GlobalConstants.CM_DEVCHANGE));
+            Assert.NotEqual(0, BackupsRegistry.Restore(bi.strFolder));
+            m_oWindow.WaitFor(GlobalConstants.WM_CMCONTENTUPDATE, GlobalConstants.DLLM_RESTORE_BACKUP_FAIL);
+            System.IO.File.Delete(bi.strFolder);
+            Assert.False(System.IO.File.Exists(BackupsRegistry.Save().strFolder));
+            m_oWindow.WaitFor(GlobalConstants.WM_CMCONTENTUPDATE, GlobalConstants.DLLM_SAVE_BACKUP_FAIL);
+        }
+
+        [Fact]
+        public void TheDeviceWindowRenamesTheProfile()
+        {
+            TestRegistry.PlugDevice();
+            Start();
+            DevicesRegistry.Reload();
+            using (DeviceForm oForm = new DeviceForm(DevicesRegistry.DeviceProfiles.Single()))
+            {
+                oForm.Show();
+                System.Reflection.BindingFlags nFlags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                ((System.Windows.Forms.TextBox)typeof(DeviceForm).GetField("tbProfileName", nFlags).GetValue(oForm)).Text = " Car ";
+                ((System.Windows.Forms.Button)typeof(DeviceForm).GetField("btnOK", nFlags).GetValue(oForm)).PerformClick();
+                Assert.True(oForm.IsDisposed || !oForm.Visible);
+            }
+            Assert.Equal("car", DevicesRegistry.DeviceProfiles.Single().strProfileName);
+        }
     }
 }

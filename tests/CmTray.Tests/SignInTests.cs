@@ -70,7 +70,8 @@ namespace CmTray.Tests
         public void LogoutTurnsTheMenuBackToLogin()
         {
             LoginForm.Login("user@example.com", "secret", false);
-            using (MainForm oMain = new MainForm())
+            MainForm oMain = new MainForm();
+            try
             {
                 ToolStripMenuItem tsmiLoginout = (ToolStripMenuItem)typeof(MainForm).GetField("tsmiLoginout", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oMain);
                 ToolStripMenuItem tsmiVisit = (ToolStripMenuItem)typeof(MainForm).GetField("tsmiVisitValnotix", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oMain);
@@ -83,6 +84,10 @@ namespace CmTray.Tests
                 oMain.UpdateTrayMenuName();
                 Assert.Equal("Login", tsmiLoginout.Text);
                 Assert.Equal("Visit Valnotix", tsmiVisit.Text);
+            }
+            finally
+            {
+                TestRegistry.CloseMainForm(oMain);
             }
         }
     }

@@ -20,7 +20,7 @@ namespace CmTray.Tests
         // names them.
         public static readonly string strDevice = Environment.GetEnvironmentVariable("CMSTUB_DEVICE");
         public static readonly string strServer = Environment.GetEnvironmentVariable("CMSTUB_SERVER");
-        public static readonly string strSample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample");
+        public static readonly string strSample = Path.Combine(Path.GetDirectoryName(typeof(TestRegistry).Assembly.Location), "sample");
 
         static void Copy(string strFrom, string strTo)
         {
@@ -40,6 +40,15 @@ namespace CmTray.Tests
         public static void PlugDevice()
         {
             Copy(Path.Combine(strSample, "device"), strDevice);
+        }
+
+        // Closes a main window as the tray's Exit does: the tray icon is hidden first (Mono fails at
+        // exit on a disposed tray icon that showed a balloon while visible).
+        public static void CloseMainForm(MainForm oMain)
+        {
+            NotifyIcon niTray = (NotifyIcon)typeof(MainForm).GetField("niTray", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(oMain);
+            niTray.Visible = false;
+            oMain.Dispose();
         }
 
         public static void Reset()

@@ -12,20 +12,31 @@ namespace CmTray.Tests
     /// plays the user at the program's message boxes: it unplugs the device when asked to restart
     /// it, plugs it back after, and answers Retry, Yes or OK.
     /// </summary>
-    public class UpdatingTests : IDisposable
+    public class UpdatingTests : IDisposable, IClassFixture<UpdatingTests.MainWindow>
     {
+        // One main window for these tests, as the program has one.
+        public class MainWindow : IDisposable
+        {
+            public readonly MainForm oMain = new MainForm();
+
+            public void Dispose()
+            {
+                TestRegistry.CloseMainForm(oMain);
+            }
+        }
+
         readonly MainForm m_oMain;
         readonly Timer m_oUser = new Timer { Interval = 200 };
         readonly string strUnplugged = TestRegistry.strDevice + ".off";
 
-        public UpdatingTests()
+        public UpdatingTests(MainWindow oWindow)
         {
             TestRegistry.Reset();
             TestRegistry.ResetFolders();
             TestRegistry.PlugDevice();
             PreferencesRegistry.bAskMeBackup = false;
             UpdatesManager.bGetNow = false;
-            m_oMain = new MainForm();
+            m_oMain = oWindow.oMain;
             GlobalManager.InitCmc(m_oMain.Handle);
             DevicesRegistry.Reload();
             GlobalManager.CheckChoiceDevice(null, out GlobalManager.strDefaultSerialNo);
@@ -41,7 +52,6 @@ namespace CmTray.Tests
             m_oUser.Dispose();
             GlobalManager.UnInitCmc();
             if (MainForm.xLoginForm != null) MainForm.xLoginForm.Close();
-            m_oMain.Dispose();
             if (Directory.Exists(strUnplugged)) Directory.Delete(strUnplugged, true);
         }
 
