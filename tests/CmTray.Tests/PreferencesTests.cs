@@ -64,5 +64,25 @@ namespace CmTray.Tests
             // The port is checked only for a proxy.
             Assert.True(PreferencesForm.Save(true, false, "en-US", PreferencesRegistry.ConnectionWay.Direct, oBadPort));
         }
+    
+        [Fact]
+        public void TheChosenLanguageIsTheOneTheResourcesSpeak()
+        {
+            try
+            {
+                LanguagesManager.SetLanguage("es-MX");
+                Assert.Equal("Dispositivo conectado", Properties.Resources.Device_connected);
+                LanguagesManager.SetLanguage("fr-CA");
+                Assert.Equal("Appareil branché", Properties.Resources.Device_connected);
+                PreferencesRegistry.Load(PreferencesRegistry.PreferenceItem.PiCurrentLanguage);
+                Assert.Equal("fr-CA", PreferencesRegistry.strCurrentLanguage);
+                LanguagesManager.SetLanguage(null);
+                Assert.Equal("Device connected", Properties.Resources.Device_connected);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+            }
+        }
     }
 }
