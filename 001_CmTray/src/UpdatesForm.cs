@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace CmTray
@@ -158,11 +159,8 @@ namespace CmTray
         private void RefreshListView()
         {
             lvUpdates.Items.Clear();
-            List<AllUpdatesManager.UpdatingDetail> aUpdates = new List<AllUpdatesManager.UpdatingDetail>(AllUpdatesManager.oUpdates);
-            // Firmware first, the rest in the order the check found them.
-            aUpdates.RemoveAll(d => d.oUi.nGroupId == (int)UpdatesManager.UpdatingGroup.PndFirmware);
-            aUpdates.InsertRange(0, AllUpdatesManager.oUpdates.FindAll(d => d.oUi.nGroupId == (int)UpdatesManager.UpdatingGroup.PndFirmware));
-            foreach (AllUpdatesManager.UpdatingDetail oDetail in aUpdates)
+            // Firmware first, the rest in the order the check found them (OrderBy keeps that order).
+            foreach (AllUpdatesManager.UpdatingDetail oDetail in AllUpdatesManager.oUpdates.OrderBy(d => d.oUi.nGroupId != (int)UpdatesManager.UpdatingGroup.PndFirmware))
             {
                 string strDeviceName = CmTray.Properties.Resources.Valnotix_Content_Manager;
                 DevicesRegistry.DeviceProfileInfo dpi;
