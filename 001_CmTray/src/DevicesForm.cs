@@ -263,8 +263,8 @@ namespace CmTray
         }
 
         /// <summary>
-        /// Only the first selected item decides: Remove is enabled when that profile's device is
-        /// not connected.
+        /// Every selected item decides: Remove is enabled when none of those profiles' devices is
+        /// connected.
         /// </summary>
         public void DetectShowButtons()
         {
@@ -275,16 +275,13 @@ namespace CmTray
                 return;
             }
 
-            ListViewItem lvItem = lvDevices.SelectedItems[0];// Select first one
-            if (lvItem == null)
+            foreach (ListViewItem lvItem in lvDevices.SelectedItems)
             {
-                btnRemove.Enabled = false;
-                return;
-            }
-            if (((DevicesRegistry.DeviceProfileInfo)lvItem.Tag).nIsConnected > 0) // Connected Device
-            {
-                btnRemove.Enabled = false;
-                return;
+                if (((DevicesRegistry.DeviceProfileInfo)lvItem.Tag).nIsConnected > 0) // Connected Device
+                {
+                    btnRemove.Enabled = false;
+                    return;
+                }
             }
             
             btnRemove.Enabled = true; // Not connected: enable btnRemove

@@ -606,9 +606,8 @@ namespace CmTray
 			string[] strDevListKey = regCmSubTree.GetSubKeyNames();
 			foreach (string strDev in strDevListKey)
 			{
-				// The comparison is ordinal and case sensitive, while registry key names are not.
-				// A name that differs only in case is treated here as a new name.
-				if (strDev == strProfileName)
+				// Registry key names are not case sensitive, so neither is the comparison.
+				if (string.Equals(strDev, strProfileName, StringComparison.OrdinalIgnoreCase))
 				{
 					blResult = true;
 					break;

@@ -87,6 +87,10 @@ namespace CmTray.Tests
             TestRegistry.AddDevice("b", "SN2", "R500", 0, "");
 
             Assert.False(DevicesRegistry.UpdateName("SN1", "b"));
+            // Registry key names ignore case: another profile's name or the own one in other
+            // capitals is refused, so no rename merges or deletes a profile.
+            Assert.False(DevicesRegistry.UpdateName("SN1", "B"));
+            Assert.False(DevicesRegistry.UpdateName("SN1", "A"));
             Assert.True(DevicesRegistry.UpdateName("SN1", "car"));
             DevicesRegistry.Reload();
             DevicesRegistry.DeviceProfileInfo dpi;
@@ -99,6 +103,28 @@ namespace CmTray.Tests
             Assert.False(DevicesRegistry.Remove("SN2"));
             DevicesRegistry.Reload();
             Assert.Single(DevicesRegistry.DeviceProfiles);
+        }
+
+        [Fact]
+        public void TheDevicesWindowRemovesOnlyWhenNoSelectedProfileIsConnected()
+        {
+            TestRegistry.AddDevice("a", "SN1", "R500", 1, "");
+            TestRegistry.AddDevice("b", "SN2", "R500", 0, "");
+            using (DevicesForm oForm = new DevicesForm())
+            {
+                oForm.Show();
+                System.Reflection.BindingFlags nFlags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                System.Windows.Forms.ListView lvDevices = (System.Windows.Forms.ListView)typeof(DevicesForm).GetField("lvDevices", nFlags).GetValue(oForm);
+                System.Windows.Forms.Button btnRemove = (System.Windows.Forms.Button)typeof(DevicesForm).GetField("btnRemove", nFlags).GetValue(oForm);
+                System.Windows.Forms.ListViewItem lvUnplugged = lvDevices.Items.Cast<System.Windows.Forms.ListViewItem>().Single(i => i.Text == "b");
+
+                lvUnplugged.Selected = true;
+                oForm.DetectShowButtons();
+                Assert.True(btnRemove.Enabled);
+                foreach (System.Windows.Forms.ListViewItem lvItem in lvDevices.Items) lvItem.Selected = true;
+                oForm.DetectShowButtons();
+                Assert.False(btnRemove.Enabled);
+            }
         }
 
         [Fact]
