@@ -120,5 +120,5 @@ namespace CmTray
             MainForm.xAboutForm = null;
         }
         #endregion
-}
+    }
 }

@@ -176,5 +176,5 @@ namespace CmTray
             this.Close();
         }
         #endregion
-}
+    }
 }

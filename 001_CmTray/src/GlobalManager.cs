@@ -41,7 +41,10 @@ namespace CmTray
 		    foreach(Process p in aProcess)
 		    {
 			    // 比较程序名
-			    if (strMyName == p.ProcessName && nMyProcessID != p.Id)
+			    string strName;
+			    try { strName = p.ProcessName; }
+			    catch (InvalidOperationException) { continue; } // The process has exited meanwhile.
+			    if (strMyName == strName && nMyProcessID != p.Id)
 			    {
 				    //如果只有一项匹配,则说明该实例已经在运行了
 				    bRet = true;

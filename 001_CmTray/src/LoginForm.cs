@@ -212,5 +212,5 @@ namespace CmTray
             MainForm.xLoginForm = null;
         }
         #endregion
-}
+    }
 }

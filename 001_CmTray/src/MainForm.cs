@@ -586,6 +586,7 @@ namespace CmTray
                     if (System.IO.File.Exists(strPath))
                     {
                         System.Diagnostics.Process.Start(strPath, "/z\"CmTray\"");
+                        niTray.Visible = false;
                         Close();
                         MxLog.Info("MainForm closed");
                     }

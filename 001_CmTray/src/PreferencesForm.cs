@@ -5,7 +5,8 @@ using System.Windows.Forms;
 namespace CmTray
 {
     /// <summary>
-    /// The preferences that PreferencesRegistry keeps: the remembered account, the backup prompt,\nthe language and the connection. OK saves them; Cancel changes nothing.
+    /// The preferences that PreferencesRegistry keeps: the remembered account, the backup prompt,
+    /// the language and the connection. OK saves them; Cancel changes nothing.
     /// </summary>
     public class PreferencesForm : System.Windows.Forms.Form
     {
@@ -319,5 +320,5 @@ namespace CmTray
             MainForm.ThisForm.RefreshTrayMenuEnableState();
         }
         #endregion
-}
+    }
 }

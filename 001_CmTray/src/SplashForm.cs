@@ -92,5 +92,5 @@ namespace CmTray
             this.Close();
         }
         #endregion
-}
+    }
 }

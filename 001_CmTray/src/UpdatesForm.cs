@@ -6,7 +6,8 @@ using System.Windows.Forms;
 namespace CmTray
 {
     /// <summary>
-    /// The updates that the last check found (AllUpdatesManager.oUpdates), firmware first, each with a\ncheck box. Get now queues the checked ones and starts them.
+    /// The updates that the last check found (AllUpdatesManager.oUpdates), firmware first, each with a
+    /// check box. Get now queues the checked ones and starts them.
     /// </summary>
     public class UpdatesForm : System.Windows.Forms.Form
     {
@@ -238,5 +239,5 @@ namespace CmTray
             MainForm.ThisForm.RefreshTrayMenuEnableState();
         }
         #endregion
-}
+    }
 }

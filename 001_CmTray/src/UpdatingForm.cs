@@ -5,7 +5,8 @@ using System.Windows.Forms;
 namespace CmTray
 {
     /// <summary>
-    /// Progress of the update being installed: its item, its step, the percent and the seconds left,\nrefreshed by a timer from UpdatesManager.
+    /// Progress of the update being installed: its item, its step, the percent and the seconds left,
+    /// refreshed by a timer from UpdatesManager.
     /// </summary>
     public class UpdatingForm : System.Windows.Forms.Form
     {
@@ -191,5 +192,5 @@ namespace CmTray
             timerRefresh.Stop();
         }
         #endregion
-}
+    }
 }

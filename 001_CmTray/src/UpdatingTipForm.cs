@@ -101,5 +101,5 @@ namespace CmTray
             this.Close();
         }
         #endregion
-}
+    }
 }
