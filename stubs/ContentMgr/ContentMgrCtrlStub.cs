@@ -51,7 +51,10 @@ namespace ContentMgrStub
             Message m = Message.Create(oWindow.Handle, nMsg, new IntPtr(nWParam), new IntPtr(nLParam));
             try
             {
-                oWindow.BeginInvoke(new MethodInvoker(() => s_oWndProc.Invoke(oWindow, new object[] { m })));
+                // As a posted window message, it carries no execution context (and so no culture) of
+                // the thread that posts it: WndProc runs in the UI thread's own culture.
+                using (ExecutionContext.SuppressFlow())
+                    oWindow.BeginInvoke(new MethodInvoker(() => s_oWndProc.Invoke(oWindow, new object[] { m })));
             }
             catch (InvalidOperationException)
             {

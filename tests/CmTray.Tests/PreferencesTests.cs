@@ -72,12 +72,21 @@ namespace CmTray.Tests
             {
                 LanguagesManager.SetLanguage("es-MX");
                 Assert.Equal("Dispositivo conectado", Properties.Resources.Device_connected);
-                LanguagesManager.SetLanguage("fr-CA");
-                Assert.Equal("Appareil branché", Properties.Resources.Device_connected);
-                PreferencesRegistry.Load(PreferencesRegistry.PreferenceItem.PiCurrentLanguage);
-                Assert.Equal("fr-CA", PreferencesRegistry.strCurrentLanguage);
-                LanguagesManager.SetLanguage(null);
-                Assert.Equal("Device connected", Properties.Resources.Device_connected);
+                using (DevicesForm oForm = new DevicesForm())
+                {
+                    // A window opens in the chosen language, and an open one follows a switch.
+                    Assert.Equal("Dispositivos", oForm.Text);
+                    LanguagesManager.SetLanguage("fr-CA");
+                    Assert.Equal("Appareil branché", Properties.Resources.Device_connected);
+                    oForm.RefreshResources();
+                    Assert.Equal("Appareils", oForm.Text);
+                    PreferencesRegistry.Load(PreferencesRegistry.PreferenceItem.PiCurrentLanguage);
+                    Assert.Equal("fr-CA", PreferencesRegistry.strCurrentLanguage);
+                    LanguagesManager.SetLanguage(null);
+                    Assert.Equal("Device connected", Properties.Resources.Device_connected);
+                    oForm.RefreshResources();
+                    Assert.Equal("Devices", oForm.Text);
+                }
             }
             finally
             {

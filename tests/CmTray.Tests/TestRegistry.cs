@@ -44,10 +44,14 @@ namespace CmTray.Tests
 
         // Closes a main window as the tray's Exit does: the tray icon is hidden first (Mono fails at
         // exit on a disposed tray icon that showed a balloon while visible).
+        public static NotifyIcon TrayIcon(MainForm oMain)
+        {
+            return (NotifyIcon)typeof(MainForm).GetField("niTray", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(oMain);
+        }
+
         public static void CloseMainForm(MainForm oMain)
         {
-            NotifyIcon niTray = (NotifyIcon)typeof(MainForm).GetField("niTray", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(oMain);
-            niTray.Visible = false;
+            TrayIcon(oMain).Visible = false;
             oMain.Dispose();
         }
 

@@ -94,7 +94,18 @@ namespace CmTray.Tests
         [Fact]
         public void GetNowInstallsEachCheckedItem()
         {
-            GetNow("Firmware", "Europe");
+            // The control's messages are handled in the chosen language, whichever thread posts them;
+            // the last tip is the unplug that the restart of the device asked for.
+            LanguagesManager.SetLanguage("es-MX");
+            try
+            {
+                GetNow("Firmware", "Europe");
+            }
+            finally
+            {
+                LanguagesManager.SetLanguage(null);
+            }
+            Assert.Equal("Dispositivo desconectado", TestRegistry.TrayIcon(m_oMain).BalloonTipText);
 
             Assert.All(CurrentUpdatesManager.oUpdates, d => Assert.Equal(UpdatesManager.UpdatingStatus.Installed, d.nStatus));
             Assert.Equal(2, CurrentUpdatesManager.oUpdates.Count);
