@@ -25,7 +25,7 @@ namespace ContentMgrStub
         const int DLLM_SAVE_BACKUP_FAIL = 1184, DLLM_RESTORE_BACKUP_FAIL = 1200;
         const int DLLM_DOWNLOAD_START = 704, DLLM_UNZIP_START = 720, DLLM_UPDATE_START = 736;
         const int STATUS = 1, COMPLETE = 2, SECONDS_LEFT = 3;
-        const int DLLM_DOWNLOAD_ERROR = 1216, DLLM_UPDATE_ERROR = 1248;
+        const int DLLM_DOWNLOAD_ERROR = 1216, DLLM_LOW_DISK_ERROR = 1217, DLLM_UNZIP_ERROR = 1232, DLLM_UPDATE_ERROR = 1248;
         const int DLLM_MAP_UPDATE_COMPLETE = 740, DLLM_SCRIPT_COMPLETE = 767;
         const int ERR_NOERROR = 0, ERR_FAILED = 1, ERR_AUTHENTICATION = 7202, ERR_SERIAL_REGISTERED = 7207;
         const int nStepMs = 100, nSteps = 5;
@@ -437,10 +437,22 @@ namespace ContentMgrStub
             return aFiles.Skip((i - 1) * nPer).Take(nPer);
         }
 
+        // The free space of the drive that holds the folder: the mounted drive with the longest
+        // root that the folder's path starts with.
+        static long FreeSpace(string strFolder)
+        {
+            string strFull = Path.GetFullPath(strFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            return DriveInfo.GetDrives()
+                .Where(d => strFull.StartsWith(d.Name.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                .OrderByDescending(d => d.Name.Length).First().AvailableFreeSpace;
+        }
+
         /// <summary>
         /// Downloads the package into the temp folder's ContentManager, unzips it into
         /// ContentManager\Update and installs it on the device. This program's own package is only
-        /// unzipped: CmTray starts its Cm_Setup.exe.
+        /// unzipped: CmTray starts its Cm_Setup.exe. An item whose catalog size (in KB) does not fit
+        /// on the temp folder's drive is not downloaded, and a package that is not a valid zip fails
+        /// while it is unzipped.
         /// </summary>
         void RunJob(string strKey)
         {
@@ -457,6 +469,12 @@ namespace ContentMgrStub
                 string strZip = Path.Combine(strWork, oItem.strPackage);
                 string strUpdate = Path.Combine(strWork, "Update");
                 Directory.CreateDirectory(strWork);
+                long nSizeKb;
+                if (long.TryParse(oItem.strSize, out nSizeKb) && nSizeKb * 1024 > FreeSpace(strWork))
+                {
+                    PostUpdate(DLLM_LOW_DISK_ERROR);
+                    return;
+                }
 
                 byte[] aData = File.ReadAllBytes(strPackage);
                 int nChunk = (aData.Length + nSteps - 1) / nSteps;
@@ -527,6 +545,10 @@ namespace ContentMgrStub
                 }
                 PostUpdate(DLLM_UPDATE_START + COMPLETE);
                 if (bMap) PostUpdate(DLLM_MAP_UPDATE_COMPLETE);
+            }
+            catch (InvalidDataException)
+            {
+                PostUpdate(DLLM_UNZIP_ERROR);
             }
             catch (Exception)
             {

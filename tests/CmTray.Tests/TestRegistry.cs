@@ -42,13 +42,13 @@ namespace CmTray.Tests
             Copy(Path.Combine(strSample, "device"), strDevice);
         }
 
-        // Closes a main window as the tray's Exit does: the tray icon is hidden first (Mono fails at
-        // exit on a disposed tray icon that showed a balloon while visible).
         public static NotifyIcon TrayIcon(MainForm oMain)
         {
             return (NotifyIcon)typeof(MainForm).GetField("niTray", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(oMain);
         }
 
+        // Closes a main window as the tray's Exit does: the tray icon is hidden first (Mono fails at
+        // exit on a disposed tray icon that showed a balloon while visible).
         public static void CloseMainForm(MainForm oMain)
         {
             TrayIcon(oMain).Visible = false;

@@ -126,13 +126,31 @@ namespace CmTray.Tests
         }
 
         [Fact]
-        public void AMissingPackageStopsTheQueue()
+        public void AMissingOrDamagedPackageOrAFullDiskStopsTheQueue()
         {
-            File.Delete(Path.Combine(TestRegistry.strServer, "packages", "europe-2025.1.zip"));
-            GetNow("Europe");
+            string strPackage = Path.Combine(TestRegistry.strServer, "packages", "europe-2025.1.zip");
+            string strCatalog = Path.Combine(TestRegistry.strServer, "catalog.txt");
+            Action[] aFaults =
+            {
+                () => File.Delete(strPackage),
+                () => File.WriteAllBytes(strPackage, new byte[60]),
+                // A size (in KB) that no disk holds.
+                () => File.WriteAllText(strCatalog, File.ReadAllText(strCatalog).Replace("|4096|", "|2000000000|")),
+            };
+            string[] aTips =
+            {
+                Properties.Resources.BelnotiaPND_Not_connected_to_internet, Properties.Resources.BelnotiaPND_Error_unzipping_files,
+                Properties.Resources.BelnotiaPND_Insufficient_hard_drive_space,
+            };
+            for (int i = 0; i < aFaults.Length; i++)
+            {
+                aFaults[i]();
+                GetNow("Europe", "Valnotix Content Manager");
 
-            Assert.Equal(UpdatesManager.UpdatingStatus.Unknown, CurrentUpdatesManager.oUpdates.Single().nStatus);
-            Assert.Equal("2024.1", Device("map.Europe"));
+                Assert.Equal(aTips[i], TestRegistry.TrayIcon(m_oMain).BalloonTipText);
+                Assert.Equal(UpdatesManager.UpdatingStatus.Unknown, CurrentUpdatesManager.oUpdates.Last().nStatus);
+                Assert.Equal("2024.1", Device("map.Europe"));
+            }
         }
     }
 }
