@@ -113,9 +113,8 @@ namespace CmTray.Tests
             using (DeviceForm oForm = new DeviceForm(DevicesRegistry.DeviceProfiles.Single()))
             {
                 oForm.Show();
-                System.Reflection.BindingFlags nFlags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-                ((System.Windows.Forms.TextBox)typeof(DeviceForm).GetField("tbProfileName", nFlags).GetValue(oForm)).Text = " Car ";
-                ((System.Windows.Forms.Button)typeof(DeviceForm).GetField("btnOK", nFlags).GetValue(oForm)).PerformClick();
+                TestRegistry.Field<System.Windows.Forms.TextBox>(oForm, "tbProfileName").Text = " Car ";
+                TestRegistry.Field<System.Windows.Forms.Button>(oForm, "btnOK").PerformClick();
                 Assert.True(oForm.IsDisposed || !oForm.Visible);
             }
             Assert.Equal("car", DevicesRegistry.DeviceProfiles.Single().strProfileName);

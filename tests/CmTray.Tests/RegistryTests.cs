@@ -113,9 +113,8 @@ namespace CmTray.Tests
             using (DevicesForm oForm = new DevicesForm())
             {
                 oForm.Show();
-                System.Reflection.BindingFlags nFlags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-                System.Windows.Forms.ListView lvDevices = (System.Windows.Forms.ListView)typeof(DevicesForm).GetField("lvDevices", nFlags).GetValue(oForm);
-                System.Windows.Forms.Button btnRemove = (System.Windows.Forms.Button)typeof(DevicesForm).GetField("btnRemove", nFlags).GetValue(oForm);
+                System.Windows.Forms.ListView lvDevices = TestRegistry.Field<System.Windows.Forms.ListView>(oForm, "lvDevices");
+                System.Windows.Forms.Button btnRemove = TestRegistry.Field<System.Windows.Forms.Button>(oForm, "btnRemove");
                 System.Windows.Forms.ListViewItem lvUnplugged = lvDevices.Items.Cast<System.Windows.Forms.ListViewItem>().Single(i => i.Text == "b");
 
                 lvUnplugged.Selected = true;

@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Windows.Forms;
 using CmTray;
 using Xunit;
@@ -73,8 +72,8 @@ namespace CmTray.Tests
             MainForm oMain = new MainForm();
             try
             {
-                ToolStripMenuItem tsmiLoginout = (ToolStripMenuItem)typeof(MainForm).GetField("tsmiLoginout", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oMain);
-                ToolStripMenuItem tsmiVisit = (ToolStripMenuItem)typeof(MainForm).GetField("tsmiVisitValnotix", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oMain);
+                ToolStripMenuItem tsmiLoginout = TestRegistry.Field<ToolStripMenuItem>(oMain, "tsmiLoginout");
+                ToolStripMenuItem tsmiVisit = TestRegistry.Field<ToolStripMenuItem>(oMain, "tsmiVisitValnotix");
                 oMain.UpdateTrayMenuName();
                 Assert.Equal("Logout", tsmiLoginout.Text);
                 Assert.Equal("My account", tsmiVisit.Text);

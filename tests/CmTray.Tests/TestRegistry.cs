@@ -42,16 +42,17 @@ namespace CmTray.Tests
             Copy(Path.Combine(strSample, "device"), strDevice);
         }
 
-        public static NotifyIcon TrayIcon(MainForm oMain)
+        // A window's private control (or other field), by its name.
+        public static T Field<T>(object oForm, string strName)
         {
-            return (NotifyIcon)typeof(MainForm).GetField("niTray", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(oMain);
+            return (T)oForm.GetType().GetField(strName, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(oForm);
         }
 
         // Closes a main window as the tray's Exit does: the tray icon is hidden first (Mono fails at
         // exit on a disposed tray icon that showed a balloon while visible).
         public static void CloseMainForm(MainForm oMain)
         {
-            TrayIcon(oMain).Visible = false;
+            Field<NotifyIcon>(oMain, "niTray").Visible = false;
             oMain.Dispose();
         }
 

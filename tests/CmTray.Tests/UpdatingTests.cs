@@ -105,7 +105,7 @@ namespace CmTray.Tests
             {
                 LanguagesManager.SetLanguage(null);
             }
-            Assert.Equal("Dispositivo desconectado", TestRegistry.TrayIcon(m_oMain).BalloonTipText);
+            Assert.Equal("Dispositivo desconectado", TestRegistry.Field<NotifyIcon>(m_oMain, "niTray").BalloonTipText);
 
             Assert.All(CurrentUpdatesManager.oUpdates, d => Assert.Equal(UpdatesManager.UpdatingStatus.Installed, d.nStatus));
             Assert.Equal(2, CurrentUpdatesManager.oUpdates.Count);
@@ -147,7 +147,7 @@ namespace CmTray.Tests
                 aFaults[i]();
                 GetNow("Europe", "Valnotix Content Manager");
 
-                Assert.Equal(aTips[i], TestRegistry.TrayIcon(m_oMain).BalloonTipText);
+                Assert.Equal(aTips[i], TestRegistry.Field<NotifyIcon>(m_oMain, "niTray").BalloonTipText);
                 Assert.Equal(UpdatesManager.UpdatingStatus.Unknown, CurrentUpdatesManager.oUpdates.Last().nStatus);
                 Assert.Equal("2024.1", Device("map.Europe"));
             }
