@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace CmTray
 {
@@ -216,8 +217,10 @@ namespace CmTray
 
         /// <summary>
         /// Returns true as soon as any firmware or app update has a server version numerically
-        /// above the stored "don't remind" version. An empty or null string counts as 0. For
-        /// example, a server version of "2.5" against a not-remind value of "2.4" returns true.
+        /// above the stored "don't remind" version. Versions are read with a dot as the decimal
+        /// point, whatever the system's culture; an empty, null or non-numeric string (such as
+        /// "1.2.3") counts as 0. For example, a server version of "2.5" against a not-remind value
+        /// of "2.4" returns true.
         /// </summary>
         public static bool IsRemindMe()
         {
@@ -236,14 +239,16 @@ namespace CmTray
             // Chcek PND firmware
             foreach (DevicesRegistry.DeviceProfileInfo oInfo in DevicesRegistry.DeviceProfiles)
             {
+                dNotRemindVer = 0;
+                dServerVer = 0;
                 strNotRemindVer = DevicesRegistry.GetFirmwareNotRemind(oInfo.strSerialNo);
                 if (strNotRemindVer != null && strNotRemindVer != "")
-                    dNotRemindVer = Convert.ToDouble(strNotRemindVer);
+                    double.TryParse(strNotRemindVer, NumberStyles.Float, CultureInfo.InvariantCulture, out dNotRemindVer);
 
 
                 strServerVer = oInfo.oUiFirmware.strServerVer;
                 if (strServerVer != null && strServerVer != "")
-                    dServerVer = Convert.ToDouble(strServerVer);
+                    double.TryParse(strServerVer, NumberStyles.Float, CultureInfo.InvariantCulture, out dServerVer);
 
 
                 if ( (dServerVer > dNotRemindVer) && oInfo.oUiFirmware.bIsUpdate )
@@ -259,7 +264,7 @@ namespace CmTray
                 dServerVer = 0;
                 strNotRemindVer = UpdatesRegistry.GetCmapVerNotRemind();
                 if (strNotRemindVer != null && strNotRemindVer != "")
-                    dNotRemindVer = Convert.ToDouble(strNotRemindVer);
+                    double.TryParse(strNotRemindVer, NumberStyles.Float, CultureInfo.InvariantCulture, out dNotRemindVer);
 
                 DevicesRegistry.UpdatingInfo uiCmap;
                 bool bHasNewCmap = UpdatesRegistry.GetCmapUpdate(out uiCmap);
@@ -267,7 +272,7 @@ namespace CmTray
                 {
                     strServerVer = uiCmap.strServerVer;
                     if (strServerVer != null && strServerVer != "")
-                        dServerVer = Convert.ToDouble(strServerVer);
+                        double.TryParse(strServerVer, NumberStyles.Float, CultureInfo.InvariantCulture, out dServerVer);
                 }
 
                 // If GetCmapUpdate reports nothing, dServerVer stays 0, so this can only be true

@@ -70,11 +70,21 @@ namespace CmTray.Tests
                 | AllUpdatesManager.UpdateMask.ServerPurchasableMask));
             Assert.Equal(new[] { "cmapp:Valnotix Content Manager:1.1", "firmware:Road 500:2.0", "freemap:Europe:2025.1", "freemap:Oceania:1.0" },
                 AllUpdatesManager.oUpdates.Select(d => d.oUi.strDownloadKey).OrderBy(k => k));
-            Assert.True(AllUpdatesManager.IsRemindMe());
+            // The versions read the same where the system's decimal point is a comma.
+            System.Globalization.CultureInfo oCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+            try
+            {
+                Assert.True(AllUpdatesManager.IsRemindMe());
 
-            DevicesRegistry.SetFirmwareNotRemind("SN-0001", "2.0");
-            UpdatesRegistry.SetCmapVerNotRemind("1.1");
-            Assert.False(AllUpdatesManager.IsRemindMe());
+                DevicesRegistry.SetFirmwareNotRemind("SN-0001", "2.0");
+                UpdatesRegistry.SetCmapVerNotRemind("1.1");
+                Assert.False(AllUpdatesManager.IsRemindMe());
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = oCulture;
+            }
         }
     
         [Fact]
