@@ -138,7 +138,7 @@ namespace CmTray
                     strUserId = rksubPreference.GetValue("UserId", "").ToString();
                     break;
                 case PreferenceItem.PiPassword:
-                    strPassword = rksubPreference.GetValue("Password", "").ToString();
+                    strPassword = ReadPassword(rksubPreference);
                     break;
                 case PreferenceItem.PiAutoCheckUpdates:
                     nTmp = (int)rksubPreference.GetValue("AutoCheckUpdates", 1);
@@ -185,7 +185,7 @@ namespace CmTray
 
                     if (rksubPreference.GetValue("Password") == null)
                         bOverRide = true;
-                    strPassword = rksubPreference.GetValue("Password", "").ToString();
+                    strPassword = ReadPassword(rksubPreference);
 
                     if (rksubPreference.GetValue("AutoCheckUpdates") == null)
                         bOverRide = true;
@@ -235,7 +235,7 @@ namespace CmTray
                     rksubPreference.SetValue("UserId", strUserId, Microsoft.Win32.RegistryValueKind.String);
                     break;
                 case PreferenceItem.PiPassword:
-                    rksubPreference.SetValue("Password", strPassword, Microsoft.Win32.RegistryValueKind.String);
+                    WritePassword(rksubPreference);
                     break;
                 case PreferenceItem.PiAutoCheckUpdates:
                     rksubPreference.SetValue("AutoCheckUpdates", (bAutoCheckUpdates ? 1 : 0), Microsoft.Win32.RegistryValueKind.DWord);
@@ -248,7 +248,7 @@ namespace CmTray
                     rksubPreference.SetValue("RunAtStartup", (bRunAtStartup ? 1 : 0), Microsoft.Win32.RegistryValueKind.DWord);
                     rksubPreference.SetValue("RememberAccount", bRememberAccount.ToString(), Microsoft.Win32.RegistryValueKind.String);
                     rksubPreference.SetValue("UserId", strUserId, Microsoft.Win32.RegistryValueKind.String);
-                    rksubPreference.SetValue("Password", strPassword, Microsoft.Win32.RegistryValueKind.String);
+                    WritePassword(rksubPreference);
                     rksubPreference.SetValue("AutoCheckUpdates", (bAutoCheckUpdates ? 1 : 0), Microsoft.Win32.RegistryValueKind.DWord);
                     rksubPreference.SetValue("AskMeBackup", bAskMeBackup.ToString(), Microsoft.Win32.RegistryValueKind.String);
                     break;
@@ -264,6 +264,24 @@ namespace CmTray
                 return false;
             rksubPreference.DeleteSubKeyTree(strRegPreferences);
             return true;
+        }
+
+        // The password is kept protected for the user (DPAPI), not as plain text. A string value
+        // is one saved before that, and is read as it is until the next save.
+        private static string ReadPassword(Microsoft.Win32.RegistryKey rksubPreference)
+        {
+            byte[] aPassword = rksubPreference.GetValue("Password") as byte[];
+            if (aPassword == null)
+                return rksubPreference.GetValue("Password", "").ToString();
+            return System.Text.Encoding.UTF8.GetString(System.Security.Cryptography.ProtectedData.Unprotect(aPassword, null,
+                System.Security.Cryptography.DataProtectionScope.CurrentUser));
+        }
+
+        private static void WritePassword(Microsoft.Win32.RegistryKey rksubPreference)
+        {
+            byte[] aPassword = System.Security.Cryptography.ProtectedData.Protect(System.Text.Encoding.UTF8.GetBytes(strPassword), null,
+                System.Security.Cryptography.DataProtectionScope.CurrentUser);
+            rksubPreference.SetValue("Password", aPassword, Microsoft.Win32.RegistryValueKind.Binary);
         }
     }
 }

@@ -43,6 +43,9 @@ namespace CmTray.Tests
             Assert.True(PreferencesRegistry.bRememberAccount);
             Assert.Equal("user@example.com", PreferencesRegistry.strUserId);
             Assert.Equal("secret", PreferencesRegistry.strPassword);
+            // The remembered password is kept protected, not as its plain text.
+            using (Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\Preferences"))
+                Assert.DoesNotContain("secret", System.Text.Encoding.UTF8.GetString(Assert.IsType<byte[]>(rk.GetValue("Password"))));
         }
 
         [Fact]
