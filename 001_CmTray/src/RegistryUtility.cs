@@ -40,7 +40,8 @@ namespace CmTray
             //copy all the values
             foreach (string valueName in sourceKey.GetValueNames())
             {
-                object objValue = sourceKey.GetValue(valueName);
+                // Read unexpanded, so an ExpandString keeps its %VARIABLE% references.
+                object objValue = sourceKey.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                 // Passing the value kind keeps types such as ExpandString and Binary intact
                 // instead of letting SetValue infer them.
                 RegistryValueKind valKind = sourceKey.GetValueKind(valueName);

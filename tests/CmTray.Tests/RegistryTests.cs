@@ -85,6 +85,8 @@ namespace CmTray.Tests
             // Mono keeps registry key names, and so profile names, in lower case.
             TestRegistry.AddDevice("a", "SN1", "R500", 1, "", new[] { "Europe|1|1.0|2.0|50|eu" });
             TestRegistry.AddDevice("b", "SN2", "R500", 0, "");
+            using (RegistryKey rk = Registry.CurrentUser.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\DevProfile\\a", true))
+                rk.SetValue("MapFolder", "%USERPROFILE%\\Maps", RegistryValueKind.ExpandString);
 
             Assert.False(DevicesRegistry.UpdateName("SN1", "b"));
             // Registry key names ignore case: another profile's name or the own one in other
@@ -98,6 +100,9 @@ namespace CmTray.Tests
             Assert.Equal("car", dpi.strProfileName);
             Assert.Single(dpi.aFreeMaps);
             Assert.False(DevicesRegistry.IsExistName("a"));
+            // The renamed profile keeps an expandable value as it was written, unexpanded.
+            using (RegistryKey rk = Registry.CurrentUser.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\DevProfile\\car"))
+                Assert.Equal("%USERPROFILE%\\Maps", rk.GetValue("MapFolder", null, RegistryValueOptions.DoNotExpandEnvironmentNames));
 
             Assert.True(DevicesRegistry.Remove("SN2"));
             Assert.False(DevicesRegistry.Remove("SN2"));
