@@ -243,6 +243,23 @@ namespace CmTray
                 case PreferenceItem.PiAskMeBackup:
                     rksubPreference.SetValue("AskMeBackup", bAskMeBackup.ToString(), Microsoft.Win32.RegistryValueKind.String);
                     break;
+                // The control writes these four too (SetLang, SetHTTPProxy, Register), in the same
+                // form, so PiAll leaves them to it.
+                case PreferenceItem.PiCurrentLanguage:
+                    rksubPreference.SetValue("CurrentLanguage", strCurrentLanguage, Microsoft.Win32.RegistryValueKind.String);
+                    break;
+                case PreferenceItem.PiConnWay:
+                    rksubPreference.SetValue("ConnWay", ((int)nConnWay).ToString(), Microsoft.Win32.RegistryValueKind.String);
+                    break;
+                case PreferenceItem.PiProxySettings:
+                    rksubPreference.SetValue("ProxyServer", oProxyParam.Server, Microsoft.Win32.RegistryValueKind.String);
+                    rksubPreference.SetValue("ProxyPort", oProxyParam.Port, Microsoft.Win32.RegistryValueKind.String);
+                    rksubPreference.SetValue("ProxyUsername", oProxyParam.Username, Microsoft.Win32.RegistryValueKind.String);
+                    rksubPreference.SetValue("ProxyPassword", oProxyParam.Password, Microsoft.Win32.RegistryValueKind.String);
+                    break;
+                case PreferenceItem.PiUserToken:
+                    rksubPreference.SetValue("UserToken", strUserToken, Microsoft.Win32.RegistryValueKind.String);
+                    break;
                 case PreferenceItem.PiAll:
                 default:
                     rksubPreference.SetValue("RunAtStartup", (bRunAtStartup ? 1 : 0), Microsoft.Win32.RegistryValueKind.DWord);

@@ -180,6 +180,14 @@ namespace CmTray.Tests
             Assert.Equal(PreferencesRegistry.ConnectionWay.Proxy, PreferencesRegistry.nConnWay);
             Assert.Equal("proxy.local", PreferencesRegistry.oProxyParam.Server);
             Assert.Equal("fr-CA", PreferencesRegistry.strCurrentLanguage);
+
+            // Saving one item writes that item alone.
+            PreferencesRegistry.strCurrentLanguage = "es-MX";
+            PreferencesRegistry.strUserId = "";
+            PreferencesRegistry.Save(PreferencesRegistry.PreferenceItem.PiCurrentLanguage);
+            PreferencesRegistry.Load(PreferencesRegistry.PreferenceItem.PiAll);
+            Assert.Equal("es-MX", PreferencesRegistry.strCurrentLanguage);
+            Assert.Equal("me@example.com", PreferencesRegistry.strUserId);
         }
 
         [Fact]
