@@ -310,6 +310,7 @@ namespace CmTray
             deviceForm.Text = CmTray.Properties.Resources.Device_Profile;
             deviceForm.WindowState = FormWindowState.Normal;
             deviceForm.ShowDialog();
+            deviceForm.Dispose();
 
             RefreshListView();
         }

@@ -186,6 +186,7 @@ namespace CmTray
 				// Add to deivce profiles.
 				DeviceProfiles.Add(dpiInfo);
 			}
+			regCmSubTree.Dispose();
 		}
 
 		// Reload all configuration data
@@ -264,6 +265,7 @@ namespace CmTray
 					if (regDeviceInfo != null) regDeviceInfo.Dispose();
 				}
 			}
+			regCmSubTree.Dispose();
 
 			// Clear "CM" LastUpdated.
 			if ((nGroupIds & GROUP_CM_AP) > 0)
@@ -315,6 +317,7 @@ namespace CmTray
 				if (blResult) break;
 			}
 
+			regCmSubTree.Dispose();
 			return blResult;
 		}
 
@@ -380,6 +383,7 @@ namespace CmTray
 				if (blResult) break;
 			}
 
+			regCmSubTree.Dispose();
 			return blResult;
 		}
 
@@ -435,6 +439,7 @@ namespace CmTray
 				if (blResult) break;
 			}
 
+			regCmSubTree.Dispose();
 			return blResult;
 		}
 
@@ -496,6 +501,7 @@ namespace CmTray
 				if (blResult) break;
 			}
 
+			regCmSubTree.Dispose();
 			return blResult;
 		}
 
@@ -549,6 +555,7 @@ namespace CmTray
 				if (blResult) break;
 			}
 
+			regCmSubTree.Dispose();
 			return blResult;
 		}
 
@@ -591,6 +598,7 @@ namespace CmTray
 				if (blResult) break;
 			}
 
+			regCmSubTree.Dispose();
 			return blResult;
 		}
 
@@ -614,6 +622,7 @@ namespace CmTray
 				}
 			}
 
+			regCmSubTree.Dispose();
 			return blResult;
 		}
 
@@ -669,6 +678,7 @@ namespace CmTray
 				regUtility.RenameSubKey(regCmSubTree, strCrossValnotixName, strNewProfileName);
 			}
 
+			regCmSubTree.Dispose();
 			return blResult;
 		}
 
@@ -715,6 +725,7 @@ namespace CmTray
 				regCmSubTree.DeleteSubKeyTree(strCrossValnotixName);
 			}
 
+			regCmSubTree.Dispose();
 			return blResult;
 		}
 
@@ -760,6 +771,7 @@ namespace CmTray
 				}
 			}
 
+			regCmSubTree.Dispose();
 			return strResult;
 		}
 

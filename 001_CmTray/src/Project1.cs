@@ -210,6 +210,7 @@ namespace CmTray
                     strUserToken = rksubPreference.GetValue("UserToken", "").ToString();
                     break;
             }
+            rksubPreference.Close();
             if (bOverRide)
                 Save(PreferenceItem.PiAll);
         }
@@ -270,6 +271,7 @@ namespace CmTray
                     rksubPreference.SetValue("AskMeBackup", bAskMeBackup.ToString(), Microsoft.Win32.RegistryValueKind.String);
                     break;
             }
+            rksubPreference.Close();
         }
 
         public static bool DeleteKey()
@@ -279,7 +281,14 @@ namespace CmTray
                 System.Security.AccessControl.RegistryRights.FullControl);
             if (rksubPreference == null)
                 return false;
-            rksubPreference.DeleteSubKeyTree(strRegPreferences);
+            try
+            {
+                rksubPreference.DeleteSubKeyTree(strRegPreferences);
+            }
+            finally
+            {
+                rksubPreference.Close();
+            }
             return true;
         }
 

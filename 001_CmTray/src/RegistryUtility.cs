@@ -19,8 +19,8 @@ namespace CmTray
         }
 
         /// <summary>
-        /// OpenSubKey opens the source read-only, which is enough for copying. Neither key handle
-        /// is disposed here.
+        /// OpenSubKey opens the source read-only, which is enough for copying. Both key handles
+        /// are closed once the copy is done.
         /// </summary>
         public bool CopyKey(RegistryKey parentKey, string keyNameToCopy, string newKeyName)
         {
@@ -31,6 +31,8 @@ namespace CmTray
             RegistryKey sourceKey = parentKey.OpenSubKey(keyNameToCopy);
 
             RecurseCopyKey(sourceKey, destinationKey);
+            sourceKey.Close();
+            destinationKey.Close();
 
             return true;
         }
@@ -58,6 +60,8 @@ namespace CmTray
                 RegistryKey sourceSubKey = sourceKey.OpenSubKey(sourceSubKeyName);
                 RegistryKey destSubKey = destinationKey.CreateSubKey(sourceSubKeyName);
                 RecurseCopyKey(sourceSubKey, destSubKey);
+                sourceSubKey.Close();
+                destSubKey.Close();
             }
         }
     }

@@ -23,8 +23,12 @@ namespace CmTray
             // A missing value and an empty string both return false with oItem left as a default
             // UpdatingInfo, so callers must check the result before using it.
             if (connMgr.GetValue(strRegCmap) == null)
+            {
+                connMgr.Close();
                 return false;
+            }
             strItem = connMgr.GetValue(strRegCmap, "").ToString();
+            connMgr.Close();
 
             if (strItem == null || strItem == "")
                 return false;
@@ -46,6 +50,7 @@ namespace CmTray
             // Writes an empty string rather than deleting the value; GetCmapUpdate treats empty as
             // no pending update.
             connMgr.SetValue(strRegCmap, "", RegistryValueKind.String);
+            connMgr.Close();
         }
         public static string GetCmapVerNotRemind() 
         {
@@ -58,9 +63,13 @@ namespace CmTray
                 return strVersion;
 
             if (connMgr.GetValue(strRegCmapVerNotRemind) == null)
+            {
+                connMgr.Close();
                 return strVersion;
+            }
 
             strVersion = connMgr.GetValue(strRegCmapVerNotRemind, "0").ToString();
+            connMgr.Close();
             return strVersion;
         }
         public static void SetCmapVerNotRemind(string strVersion)
@@ -86,9 +95,13 @@ namespace CmTray
                 return null;
 
             if (connMgr.GetValue(strRegLatestCheckTime) == null)
+            {
+                connMgr.Close();
                 return null;
+            }
 
             strTime = connMgr.GetValue(strRegLatestCheckTime, "").ToString();
+            connMgr.Close();
             return strTime;
         }
         public static void SetLatestCheckTime(string strTime)
@@ -100,6 +113,7 @@ namespace CmTray
             if (connMgr == null)
                 connMgr = hklm.CreateSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads);
             connMgr.SetValue(strRegLatestCheckTime, strTime, RegistryValueKind.String);
+            connMgr.Close();
         }
 
     }
