@@ -13,6 +13,6 @@ mkdir -p "$work"
 echo "CMSTUB_WORK=$work; plug the device in with: cp -r $work/sample-device $work/device"
 export CMSTUB_DEVICE="$work/device" CMSTUB_SERVER="$work/server" MONO_IOMAP=all
 if [ -z "${DISPLAY:-}" ]; then
-    exec xvfb-run -a mono 001_CmTray/bin/Debug/net48/CmTray.exe
+    exec xvfb-run -a mono CmTray/bin/Debug/net48/CmTray.exe
 fi
-exec mono 001_CmTray/bin/Debug/net48/CmTray.exe
+exec mono CmTray/bin/Debug/net48/CmTray.exe
