@@ -106,7 +106,7 @@ namespace CmTray
         }
 
         // When the pnd firmware has been updated, the group ids:1,2 in the oUpdates list will be set to installed too.
-        public static void PesoInstalledTaskDeviceRelated()
+        public static void SetInstalledTaskDeviceRelated()
         {
             int i = 0;
             int count = oUpdates.Count;
@@ -123,7 +123,7 @@ namespace CmTray
         /// <summary>
         /// Same as above, for entries whose group id is 2.
         /// </summary>
-        public static void PesoInstalledTaskFreeMapsRelated()
+        public static void SetInstalledTaskFreeMapsRelated()
         {
             int i = 0;
             int count = oUpdates.Count;
@@ -140,7 +140,7 @@ namespace CmTray
         /// <summary>
         /// Same as above, for entries whose group id is 8.
         /// </summary>
-        public static void PesoInstalledTaskPurchasedMapsRelated()
+        public static void SetInstalledTaskPurchasedMapsRelated()
         {
             int i = 0;
             int count = oUpdates.Count;

@@ -423,11 +423,11 @@ namespace CmTray
                     {
                         if (UpdatesManager.bActivate)
                         {
-                            CurrentUpdatesManager.PesoInstalledTaskPurchasedMapsRelated();
+                            CurrentUpdatesManager.SetInstalledTaskPurchasedMapsRelated();
                         }
                         else
                         {
-                            CurrentUpdatesManager.PesoInstalledTaskFreeMapsRelated();
+                            CurrentUpdatesManager.SetInstalledTaskFreeMapsRelated();
                         }
                         MxLog.Info("call StartNotInstalledUpdates()");
                         bool bStarted = CurrentUpdatesManager.StartNotInstalledUpdates();
@@ -443,11 +443,11 @@ namespace CmTray
                 {
                     if (UpdatesManager.bActivate)
                     {
-                        CurrentUpdatesManager.PesoInstalledTaskPurchasedMapsRelated();
+                        CurrentUpdatesManager.SetInstalledTaskPurchasedMapsRelated();
                     }
                     else
                     {
-                        CurrentUpdatesManager.PesoInstalledTaskFreeMapsRelated();
+                        CurrentUpdatesManager.SetInstalledTaskFreeMapsRelated();
                     }
                     MxLog.Info("call StartNotInstalledUpdates()");
                     bool bStarted = CurrentUpdatesManager.StartNotInstalledUpdates();

@@ -111,7 +111,7 @@ namespace CmTray.Tests
             Assert.Empty(DevicesRegistry.DeviceProfiles[0].aFreeMaps);
             Assert.Equal("fw", DevicesRegistry.DeviceProfiles[0].oUiFirmware.strDownloadKey);
 
-            CurrentUpdatesManager.PesoInstalledTaskDeviceRelated();
+            CurrentUpdatesManager.SetInstalledTaskDeviceRelated();
             CurrentUpdatesManager.UpdateStatus("cm", UpdatesManager.UpdatingStatus.Installed);
             DevicesRegistry.Reload();
             Assert.Null(DevicesRegistry.DeviceProfiles[0].oUiFirmware.strDownloadKey);
