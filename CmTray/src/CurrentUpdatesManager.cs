@@ -113,7 +113,7 @@ namespace CmTray
             for (i = count - 1; i >= 0; i--)
             {
                 UpdatingProgressDetail oInfo = oUpdates[i];
-                if (oInfo.oUi.nGroupId == 1 || oInfo.oUi.nGroupId == 2 )
+                if (oInfo.oUi.nGroupId == (int)UpdatesManager.UpdatingGroup.PndFirmware || oInfo.oUi.nGroupId == (int)UpdatesManager.UpdatingGroup.DisplayableFreeMaps)
                 {
                     CurrentUpdatesManager.UpdateInstalled(oInfo.oUi.strDownloadKey, true);
                 }
@@ -121,7 +121,7 @@ namespace CmTray
         }
 
         /// <summary>
-        /// Same as above, for entries whose group id is 2.
+        /// Same as above, for the DisplayableFreeMaps entries.
         /// </summary>
         public static void SetInstalledTaskFreeMapsRelated()
         {
@@ -130,7 +130,7 @@ namespace CmTray
             for (i = count - 1; i >= 0; i--)
             {
                 UpdatingProgressDetail oInfo = oUpdates[i];
-                if (oInfo.oUi.nGroupId == 2 )
+                if (oInfo.oUi.nGroupId == (int)UpdatesManager.UpdatingGroup.DisplayableFreeMaps)
                 {
                     CurrentUpdatesManager.UpdateInstalled(oInfo.oUi.strDownloadKey, true);
                 }
@@ -138,7 +138,7 @@ namespace CmTray
         }
 
         /// <summary>
-        /// Same as above, for entries whose group id is 8.
+        /// Same as above, for the PurchasedMaps entries.
         /// </summary>
         public static void SetInstalledTaskPurchasedMapsRelated()
         {
@@ -147,7 +147,7 @@ namespace CmTray
             for (i = count - 1; i >= 0; i--)
             {
                 UpdatingProgressDetail oInfo = oUpdates[i];
-                if (oInfo.oUi.nGroupId == 8)
+                if (oInfo.oUi.nGroupId == (int)UpdatesManager.UpdatingGroup.PurchasedMaps)
                 {
                     CurrentUpdatesManager.UpdateInstalled(oInfo.oUi.strDownloadKey, true);
                 }
@@ -211,13 +211,13 @@ namespace CmTray
 
             foreach (AllUpdatesManager.UpdatingDetail oUpdate  in AllUpdatesManager.oUpdates)
             {
-                if(oUpdate.strSerialNo == strSerialNo && oUpdate.oUi.nGroupId == 8 )
+                if(oUpdate.strSerialNo == strSerialNo && oUpdate.oUi.nGroupId == (int)UpdatesManager.UpdatingGroup.PurchasedMaps)
                     CurrentUpdatesManager.Add(strSerialNo, oUpdate.oUi);
             }
         }
 
         /// <summary>
-        /// Puts the device's group-1 entries at the front. If there are several, the last one found
+        /// Puts the device's PndFirmware entries at the front. If there are several, the last one found
         /// ends up first.
         /// </summary>
         public static bool AddPndSoftwareForNeedsToBeUpdated(string strSerialNo )
@@ -226,7 +226,7 @@ namespace CmTray
 
             foreach (AllUpdatesManager.UpdatingDetail oUpdate in AllUpdatesManager.oUpdates)
             {
-                if (oUpdate.strSerialNo == strSerialNo && oUpdate.oUi.nGroupId == 1 )
+                if (oUpdate.strSerialNo == strSerialNo && oUpdate.oUi.nGroupId == (int)UpdatesManager.UpdatingGroup.PndFirmware)
                 {
                     CurrentUpdatesManager.AddToTop(strSerialNo, oUpdate.oUi);
                     bAdded = true;
@@ -247,7 +247,7 @@ namespace CmTray
                 return;
 
             bool bFound = false;
-            bool bChanged = false;;
+            bool bChanged = false;
 
             for( int i = 0; i < oUpdates.Count; i++ )
             {

@@ -32,11 +32,11 @@ namespace CmTray
 
             if (strItem == null || strItem == "")
                 return false;
-            // nGroupId is set after parsing, so it always ends up 4 whatever the stored string
-            // holds.
+            // nGroupId is set after parsing, so it always ends up GROUP_CM_AP whatever the stored
+            // string holds.
             oItem = DevicesRegistry.StringToUpdatingInfo(strItem);
 
-            oItem.nGroupId = 4;        // Specify it belong to cmap
+            oItem.nGroupId = DevicesRegistry.GROUP_CM_AP;    // Specify it belong to cmap
             return true;
         }
         public static void ClearCmapUpdatingInfo() 
