@@ -15,20 +15,20 @@ namespace CmTray
             oItem = new DevicesRegistry.UpdatingInfo();
             string strItem = null;
 
-            RegistryKey hklm = Registry.CurrentUser;
-            RegistryKey connMgr = hklm.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads, true);
-            if (connMgr == null)
+            RegistryKey hkcu = Registry.CurrentUser;
+            RegistryKey rkDownloads = hkcu.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads, true);
+            if (rkDownloads == null)
                 return false;
 
             // A missing value and an empty string both return false with oItem left as a default
             // UpdatingInfo, so callers must check the result before using it.
-            if (connMgr.GetValue(strRegCmap) == null)
+            if (rkDownloads.GetValue(strRegCmap) == null)
             {
-                connMgr.Close();
+                rkDownloads.Close();
                 return false;
             }
-            strItem = connMgr.GetValue(strRegCmap, "").ToString();
-            connMgr.Close();
+            strItem = rkDownloads.GetValue(strRegCmap, "").ToString();
+            rkDownloads.Close();
 
             if (strItem == null || strItem == "")
                 return false;
@@ -41,79 +41,79 @@ namespace CmTray
         }
         public static void ClearCmapUpdatingInfo() 
         {
-            RegistryKey hklm = Registry.CurrentUser;
-            RegistryKey connMgr = hklm.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads, true);
+            RegistryKey hkcu = Registry.CurrentUser;
+            RegistryKey rkDownloads = hkcu.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads, true);
             // Does not create the key, so when Downloads is absent there is nothing to clear.
-            if (connMgr == null)
+            if (rkDownloads == null)
                 return;
 
             // Writes an empty string rather than deleting the value; GetCmapUpdate treats empty as
             // no pending update.
-            connMgr.SetValue(strRegCmap, "", RegistryValueKind.String);
-            connMgr.Close();
+            rkDownloads.SetValue(strRegCmap, "", RegistryValueKind.String);
+            rkDownloads.Close();
         }
         public static string GetCmapVerNotRemind() 
         {
             // "0" is returned when the key or the value is absent, and SetCmapVerNotRemind also
             // stores "0" for null or empty input, so "0" means no version is suppressed.
             string strVersion = "0";
-            RegistryKey hklm = Registry.CurrentUser;
-            RegistryKey connMgr = hklm.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads, true);
-            if (connMgr == null)
+            RegistryKey hkcu = Registry.CurrentUser;
+            RegistryKey rkDownloads = hkcu.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads, true);
+            if (rkDownloads == null)
                 return strVersion;
 
-            if (connMgr.GetValue(strRegCmapVerNotRemind) == null)
+            if (rkDownloads.GetValue(strRegCmapVerNotRemind) == null)
             {
-                connMgr.Close();
+                rkDownloads.Close();
                 return strVersion;
             }
 
-            strVersion = connMgr.GetValue(strRegCmapVerNotRemind, "0").ToString();
-            connMgr.Close();
+            strVersion = rkDownloads.GetValue(strRegCmapVerNotRemind, "0").ToString();
+            rkDownloads.Close();
             return strVersion;
         }
         public static void SetCmapVerNotRemind(string strVersion)
         {
             if (strVersion == null || strVersion == "")
                 strVersion = "0";
-            RegistryKey hklm = Registry.CurrentUser;
-            RegistryKey connMgr = hklm.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads, true);
+            RegistryKey hkcu = Registry.CurrentUser;
+            RegistryKey rkDownloads = hkcu.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads, true);
             // Creates the Downloads key on first write; the getters only open it and return their
             // defaults if it is missing.
-            if (connMgr == null)
-                connMgr = hklm.CreateSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads);
-            connMgr.SetValue(strRegCmapVerNotRemind, strVersion, RegistryValueKind.String);
+            if (rkDownloads == null)
+                rkDownloads = hkcu.CreateSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads);
+            rkDownloads.SetValue(strRegCmapVerNotRemind, strVersion, RegistryValueKind.String);
         }
         public static string GetLatestCheckTime()
         {
             // Returns null when the key or the value is absent, but an empty string when one was
             // stored, including after SetLatestCheckTime(null).
             string strTime = null;
-            RegistryKey hklm = Registry.CurrentUser;
-            RegistryKey connMgr = hklm.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads, true);
-            if (connMgr == null)
+            RegistryKey hkcu = Registry.CurrentUser;
+            RegistryKey rkDownloads = hkcu.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads, true);
+            if (rkDownloads == null)
                 return null;
 
-            if (connMgr.GetValue(strRegLatestCheckTime) == null)
+            if (rkDownloads.GetValue(strRegLatestCheckTime) == null)
             {
-                connMgr.Close();
+                rkDownloads.Close();
                 return null;
             }
 
-            strTime = connMgr.GetValue(strRegLatestCheckTime, "").ToString();
-            connMgr.Close();
+            strTime = rkDownloads.GetValue(strRegLatestCheckTime, "").ToString();
+            rkDownloads.Close();
             return strTime;
         }
         public static void SetLatestCheckTime(string strTime)
         {
             if (strTime == null)
                 strTime = "";
-            RegistryKey hklm = Registry.CurrentUser;
-            RegistryKey connMgr = hklm.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads, true);
-            if (connMgr == null)
-                connMgr = hklm.CreateSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads);
-            connMgr.SetValue(strRegLatestCheckTime, strTime, RegistryValueKind.String);
-            connMgr.Close();
+            RegistryKey hkcu = Registry.CurrentUser;
+            RegistryKey rkDownloads = hkcu.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads, true);
+            if (rkDownloads == null)
+                rkDownloads = hkcu.CreateSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDownloads);
+            rkDownloads.SetValue(strRegLatestCheckTime, strTime, RegistryValueKind.String);
+            rkDownloads.Close();
         }
 
     }
