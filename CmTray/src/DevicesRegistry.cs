@@ -626,8 +626,8 @@ namespace CmTray
 			return blResult;
 		}
 
-		// Update specified device CrossValnotixName as strNewProfileName.
-		// The specified CrossValnotixName must not exist another device in the profiles.
+		// Update specified device profile name as strNewProfileName.
+		// The specified profile name must not exist another device in the profiles.
 		public static bool UpdateName(string strSerialNo, string strNewProfileName)
 		{
 			if (strSerialNo == null || strSerialNo == "") return false;
@@ -638,7 +638,7 @@ namespace CmTray
 			// profile.
 			if (IsExistName(strNewProfileName)) return false;
 
-			string strCrossValnotixName = null;
+			string strProfileName = null;
 			RegistryKey regSoftware = Registry.CurrentUser;
 			// Full control is requested on the parent key because renaming and deleting change its
 			// subkeys.
@@ -657,7 +657,7 @@ namespace CmTray
 						string strEach = regDeviceInfo.GetValue(strValue).ToString();
 						if (strValue == strRegSerialNo && strEach == strSerialNo)
 						{
-							strCrossValnotixName = strDev;
+							strProfileName = strDev;
 							blResult = true;
 							break;
 						}
@@ -675,7 +675,7 @@ namespace CmTray
 				RegistryUtility regUtility = new RegistryUtility();
 				// The rename happens after the search loop, once the device key opened for reading
 				// has been disposed.
-				regUtility.RenameSubKey(regCmSubTree, strCrossValnotixName, strNewProfileName);
+				regUtility.RenameSubKey(regCmSubTree, strProfileName, strNewProfileName);
 			}
 
 			regCmSubTree.Dispose();
@@ -688,7 +688,7 @@ namespace CmTray
 			if (strSerialNo == null || strSerialNo == "") return false;
 
 			bool blResult = false;
-			string strCrossValnotixName = null;
+			string strProfileName = null;
 			RegistryKey regSoftware = Registry.CurrentUser;
 			RegistryKey regCmSubTree = regSoftware.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDevices, RegistryKeyPermissionCheck.ReadWriteSubTree, RegistryRights.FullControl);
 			if (regCmSubTree == null) return false;
@@ -705,7 +705,7 @@ namespace CmTray
 						string strEach = regDeviceInfo.GetValue(strValue).ToString();
 						if (strValue == strRegSerialNo && strEach == strSerialNo)
 						{
-							strCrossValnotixName = strDev;
+							strProfileName = strDev;
 							blResult = true;
 							break;
 						}
@@ -722,7 +722,7 @@ namespace CmTray
 			{
 				// Deletes the whole profile, including its map subkeys. The in-memory
 				// DeviceProfiles list is not updated, so Reload is needed afterwards.
-				regCmSubTree.DeleteSubKeyTree(strCrossValnotixName);
+				regCmSubTree.DeleteSubKeyTree(strProfileName);
 			}
 
 			regCmSubTree.Dispose();
