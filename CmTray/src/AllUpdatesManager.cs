@@ -224,17 +224,11 @@ namespace CmTray
         /// </summary>
         public static bool IsRemindMe()
         {
-            bool bRetVal = false;
-
             string strNotRemindVer = null;
             string strServerVer = null;
 
             double dNotRemindVer = 0;
             double dServerVer = 0;
-
-            string strDefaultSerialNo = GlobalManager.strDefaultSerialNo;
-
-
 
             // Chcek PND firmware
             foreach (DevicesRegistry.DeviceProfileInfo oInfo in DevicesRegistry.DeviceProfiles)

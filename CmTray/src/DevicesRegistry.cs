@@ -204,7 +204,6 @@ namespace CmTray
 			// touching the registry.
 			if (nGroupIds == GROUP_UNKNOWN) return false;
 
-			bool blResult = false;
 			RegistryKey regSoftware = Registry.CurrentUser;
 			RegistryKey regCmSubTree = regSoftware.OpenSubKey(GlobalRegistry.strRegValnotixCm + "\\" + strRegDevices);
 			if (regCmSubTree == null) return false;
@@ -275,8 +274,7 @@ namespace CmTray
 			
 			// Returns true once the loop finishes, whether or not any device held data for the
 			// requested groups.
-			blResult = true;
-			return blResult;
+			return true;
 		}
 
 		// Clear firmware of specified deivce update information
@@ -583,8 +581,7 @@ namespace CmTray
 						{
 							// IsNew is written as a DWORD 0. Load reads it back through ToString
 							// and Convert.ToUInt32.
-							int intValue = Convert.ToInt32("0");
-							regDeviceInfo.SetValue(strRegIsNew, intValue);
+							regDeviceInfo.SetValue(strRegIsNew, 0);
 
 							blResult = true;
 							break;
@@ -956,7 +953,7 @@ namespace CmTray
 					strOneValue = strUpdateValues[1].Trim();
 					// Only the exact text "0" (after trimming) means no update. Any other text,
 					// including an empty field, sets bIsUpdate to true.
-					oUpdatingInfo.bIsUpdate = (strUpdateValues[1].Trim() == "0") ? false : true;
+					oUpdatingInfo.bIsUpdate = (strOneValue == "0") ? false : true;
 				}
 				else
 				{

@@ -107,7 +107,7 @@ namespace CmTray
             int nDllMessage;
             switch (m.Msg)
             {
-                case (int)GlobalConstants.WM_CMCONTENTUPDATE:
+                case GlobalConstants.WM_CMCONTENTUPDATE:
                     nDllMessage = (int)m.WParam;
                     lParam = (int)m.LParam;
                     switch (nDllMessage)
@@ -352,7 +352,7 @@ namespace CmTray
                         return;
                     }
                     break;
-                case (int)GlobalConstants.WM_CMNOTIFY:
+                case GlobalConstants.WM_CMNOTIFY:
                     wParam = (int)m.WParam;
                     lParam = (int)m.LParam;
                     switch (wParam)
@@ -1416,7 +1416,7 @@ namespace CmTray
                 char[] delimiters = new char[] { '|' };
                 string[] unlockInfo = unlockInfos[i].Split(delimiters, 2);
                 strTipText = Properties.Resources.Activation_successful;
-                if (GlobalManager.cmc.AuthorizeFeature(unlockInfo[0]) != (int)CMErrorCode.ERR_NOERROR)
+                if (GlobalManager.cmc.AuthorizeFeature(unlockInfo[0]) != CMErrorCode.ERR_NOERROR)
                 {
                     strTipText = Properties.Resources.Activation_failed;
                 }
