@@ -102,7 +102,7 @@ namespace CmTray
 								dpiInfo.nIsNew = Convert.ToUInt32(strEach);
 								break;
 							case "DriveLetter":
-								dpiInfo.strDriver = strEach;
+								dpiInfo.strDriveLetter = strEach;
 								break;
 							case "PndToken":
 								dpiInfo.strPndToken = strEach;
@@ -921,7 +921,7 @@ namespace CmTray
 			public string strModelName;
 			public uint nIsConnected;
 			public uint nIsNew;
-			public string strDriver;
+			public string strDriveLetter;
 			public string strPndToken;
 			public UpdatingInfo oUiFirmware;
 			public string strFirmVer;

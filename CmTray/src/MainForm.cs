@@ -1201,10 +1201,10 @@ namespace CmTray
                 && (!BackupsRegistry.IsExistBackup(GlobalManager.strDefaultSerialNo)))
             {
                 bShowingBackupTip = true;
-                DialogResult m_oDialog = System.Windows.Forms.MessageBox.Show(Properties.Resources.Backup_tip, Properties.Resources.Valnotix_Content_Manager
+                DialogResult iResult = System.Windows.Forms.MessageBox.Show(Properties.Resources.Backup_tip, Properties.Resources.Valnotix_Content_Manager
                 , MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
                 bShowingBackupTip = false;
-                if (m_oDialog == DialogResult.Yes)
+                if (iResult == DialogResult.Yes)
                 {
                     if (GlobalManager.IsDeviceConnected())
                     {
