@@ -158,10 +158,8 @@ namespace CmTray
             // Clear all lv items
             lvDevices.Items.Clear();
 
-            DevicesRegistry.DeviceProfileInfo dpi = new DevicesRegistry.DeviceProfileInfo();
-            foreach (DevicesRegistry.DeviceProfileInfo d in DevicesRegistry.DeviceProfiles)
+            foreach (DevicesRegistry.DeviceProfileInfo dpi in DevicesRegistry.DeviceProfiles)
             {
-                dpi = d;
                 ListViewItem lvItem = new ListViewItem();
                 lvItem.Tag = dpi;
                 lvItem.Text = dpi.strProfileName;

@@ -1142,10 +1142,8 @@ namespace CmTray
             MxLog.Info("[MainForm.UpdateLanguageMenu()] BEGIN");
             tsmiChooseALanguage.DropDownItems.Clear();
             bool bLoaded = false;
-            LanguagesManager.LanguageInfo language;
-            foreach (LanguagesManager.LanguageInfo tmp in LanguagesManager.LangInfos)
+            foreach (LanguagesManager.LanguageInfo language in LanguagesManager.LangInfos)
             {
-                language = tmp;
                 ToolStripMenuItem xLanguageItem = new ToolStripMenuItem();
                 xLanguageItem.Tag = language.strId;
                 xLanguageItem.Text = language.strDescription;
