@@ -217,8 +217,8 @@ namespace CmTray
         }
 
         /// <summary>
-        /// Puts the device's PndFirmware entries at the front. If there are several, the last one found
-        /// ends up first.
+        /// Puts the device's PndFirmware entries at the front. If there are several, the last one
+        /// found ends up first.
         /// </summary>
         public static bool AddPndSoftwareForNeedsToBeUpdated(string strSerialNo )
         {
